@@ -1,0 +1,32 @@
+using Quasar.GameUtils.Config;
+
+namespace ZombieFootball.Config
+{
+	public class GameConfigSection : ConfigSection
+	{
+		private const string GAME = "Game";
+
+		private const string NEXT_TIP = "Next_Tip";
+
+		public GameConfigSection()
+			: base("Game")
+		{
+			AddItem(ConfigParameter.CreateIntParameter("Next_Tip", 0));
+		}
+
+		/// <summary>
+		/// Gather copies the live tip index into the config item before saving; Apply copies it
+		/// back after loading.
+		/// </summary>
+		protected override void Gather()
+		{
+			GetItem<int>("Next_Tip").Value = ZombieFootball.Items.Game.HUD.TipItem.NextTip;
+		}
+
+		public override void Apply()
+		{
+			base.Apply();
+			ZombieFootball.Items.Game.HUD.TipItem.NextTip = GetItem<int>("Next_Tip").Value;
+		}
+	}
+}

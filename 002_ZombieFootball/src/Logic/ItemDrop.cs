@@ -1,0 +1,179 @@
+using Microsoft.Xna.Framework;
+using Quasar.Global;
+using System;
+using System.Collections.Generic;
+using Quasar.Timing;
+using ZombieFootball.Config;
+using FarseerPhysics.Dynamics;
+
+namespace ZombieFootball.Logic
+{
+    class ItemDrop : ReusableEntity
+    {
+        public enum DropType
+        {
+            Score,
+            Money,
+            Health,
+            PrimarySkill,
+            SecondarySkill
+        }
+
+        public static DropType GetRandomDropType()
+        {
+            // Weighted choice: the weights 1.25, 4, 0.5, 0.9 and 0.9 sum to 7.55, so money drops
+            // about 53% of the time and health about 7%.
+            float totalValue = 7.55f;
+            float value = GameMath.Random.NextFloat(totalValue);
+
+            if (value < 1.25f)
+                return DropType.Score;
+
+            value -= 1.25f;
+            if(value < 4f)
+                return DropType.Money;
+
+            value -= 4f;
+            if (value < 0.5f)
+                return DropType.Health;
+
+            value -= 0.5f;
+            if (value < 0.9f)
+                return DropType.PrimarySkill;
+
+            value -= 0.9f;
+            if (value < 0.9f)
+                return DropType.SecondarySkill;
+
+            // Reached only if the random value lands at or above the summed weights through float
+            // rounding.
+            return DropType.Health;
+        }
+
+        DropType itemType;
+        PrimaryPowerUpType primarySkillType;
+        SecondaryPowerUpType secondarySkillType;
+        long appearTime;
+        int id;
+
+        public DropType ItemType
+        {
+            get { return itemType; }
+        }
+
+        public PrimaryPowerUpType PrimarySkillType
+        {
+            get { return primarySkillType; }
+        }
+
+        public SecondaryPowerUpType SecondarySkillType
+        {
+            get { return secondarySkillType; }
+        }
+
+        public int Id
+        {
+            get { return id; }
+        }
+
+        public delegate void ItemDropHandler(ItemDrop drop, Player player);
+
+        public event ItemDropHandler OnPickUp
+        {
+            add
+            {
+                ItemDropHandler _oldHandler;
+                ItemDropHandler _newHandler;
+
+                do
+                {
+                    _oldHandler = pickUpHandler;
+                    _newHandler = (ItemDropHandler)Delegate.Combine(_oldHandler, value);
+                } while (System.Threading.Interlocked.CompareExchange<ItemDropHandler>(
+                    ref pickUpHandler, _newHandler, _oldHandler) != _oldHandler);
+            }
+
+            remove
+            {
+                ItemDropHandler _oldHandler;
+                ItemDropHandler _newHandler;
+
+                do
+                {
+                    _oldHandler = pickUpHandler;
+                    _newHandler = (ItemDropHandler)Delegate.Remove(_oldHandler, value);
+                } while (System.Threading.Interlocked.CompareExchange<ItemDropHandler>(
+                    ref pickUpHandler, _newHandler, _oldHandler) != _oldHandler);
+            }
+        }
+
+        ItemDropHandler pickUpHandler;
+
+        /// <summary>
+        /// 0.4 is the pickup radius passed to the base entity's physics.
+        /// </summary>
+        public ItemDrop(Stage stage)
+            : base(stage, 0.4f)
+        {
+        }
+
+        protected override void InitPhysics(FarseerPhysics.Dynamics.World world, float radius)
+        {
+            base.InitPhysics(world, radius);
+            Fixture.OnCollision += new OnCollisionEventHandler(OnCollision);
+        }
+
+        /// <summary>
+        /// Returning false for non-player fixtures lets them pass through the drop instead of
+        /// colliding.
+        /// </summary>
+        bool OnCollision(Fixture f1, Fixture f2, FarseerPhysics.Dynamics.Contacts.Contact contact)
+        {
+            Player player = f2.UserData as Player;
+            if (player == null)
+                return false;
+
+            if (pickUpHandler != null)
+                pickUpHandler(this, player);
+
+            return true;
+        }
+
+        public void Init(Vector2 position, int id, DropType itemType)
+        {
+            Init(position);
+
+            appearTime = Stage.Timer.TotalTime;
+            this.id = id;
+            this.itemType = itemType;
+
+            // The numbers 7 and 6 must match the counts of the power-up enums, otherwise a value
+            // outside the enum is produced.
+            if (itemType == DropType.PrimarySkill)
+                this.primarySkillType = (PrimaryPowerUpType)GameMath.Random.Next(7);
+
+            if (itemType == DropType.SecondarySkill)
+                this.secondarySkillType = (SecondaryPowerUpType)GameMath.Random.Next(6);
+        }
+
+        public override void Update()
+        {
+            // A drop left on the field for more than 15000 timer units, 15 seconds if the timer
+            // counts milliseconds, is removed.
+            if (Stage.Timer.TimeSince(appearTime) > 15000)
+                Stage.RemoveDropItem(this);
+
+            base.Update();
+        }
+
+        /// <summary>
+        /// Clearing the handler keeps a reused drop from calling into the previous subscriber.
+        /// </summary>
+        public override void Release()
+        {
+            pickUpHandler = null;
+            id = 0;
+            base.Release();
+        }
+    }
+}

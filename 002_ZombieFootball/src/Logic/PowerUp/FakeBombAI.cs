@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using Quasar.Particles;
+using Quasar;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Quasar.Meshes;
+using Quasar.Meshes.Text;
+using Quasar.GameUtils.Logic;
+using ZombieFootball.Model;
+using ZombieFootball.Highscore;
+using ZombieFootball.Logic;
+using Quasar.Global;
+using Quasar.Audios;
+using Microsoft.Xna.Framework.Audio;
+using Quasar.Templates.Sections;
+using Quasar.Physics;
+using Nuclex.Fonts;
+using Quasar.Perfomance;
+using Quasar.Textures;
+using Quasar.Scenes;
+using Quasar.Language;
+using Quasar.Input;
+using Quasar.Elements.Cameras;
+using Microsoft.Xna.Framework.Input;
+using Quasar.Input.Map;
+using Quasar.GUI.Controls;
+using Quasar.GUI;
+using Quasar.Content;
+using System.Threading;
+using FarseerPhysics.Dynamics;
+using Quasar.Model;
+using ZombieFootball.Template;
+using Quasar.Audios.Music.Loop;
+using ZombieFootball.Config;
+using Quasar.Graphics.Shaders;
+using ZombieFootball.Logic.Arcade;
+using Quasar.GUI.Controls.GroupControls;
+using ZombieFootball.Sections;
+using Quasar.GUI.Controls.TextControls;
+using ZombieFootball.GUI.Themes;
+using ZombieFootball.Sections.BrowseLevels;
+using ZombieFootball.Utils;
+using Quasar.Lerp;
+using Nuclex.Plugin;
+using ZombieFootball.Logic.Mode.Story;
+using ZombieFootball.Entities;
+using ZombieFootball.Logic.Mode.Arcade;
+using ZombieFootball.Sections.HUD;
+
+namespace ZombieFootball.Logic.PowerUp
+{
+    /// <summary>
+    /// Power-up logic that removes each fake bomb once its lifespan, set by the secondary skill
+    /// level, has passed since it was attached.
+    /// </summary>
+    class FakeBombAI : PowerUpAI
+    {
+        /// <summary>
+        /// Per-entity state kept for one bomb; instances come from and go back to a pool, so
+        /// Initialize must reset every field.
+        /// </summary>
+        class FakeBombData
+        {
+            public long startTime;
+
+            public void Initialize(long startTime)
+            {
+                this.startTime = startTime;
+            }
+        }
+
+        /// <summary>
+        /// Keyed by entity id, so one AI instance serves many bombs at once; attaching the same id
+        /// twice throws from Dictionary.Add.
+        /// </summary>
+        Dictionary<int, FakeBombData> entityData = new Dictionary<int, FakeBombData>(10);
+
+        public FakeBombAI()
+        {
+
+        }
+
+        public override void AttachToPowerUp(PowerUpEntity entity, object parameters)
+        {
+            // Pooled data is fetched here and returned in DetachFromPowerUp; a detach that is
+            // skipped leaves the object out of the pool.
+            FakeBombData bulletData = Pool<FakeBombData>.Fetch();
+            bulletData.Initialize(entity.Stage.Timer.TotalTime);
+
+            entityData.Add(entity.Id,bulletData);
+            base.AttachToPowerUp(entity, parameters);
+        }
+
+        public override void DetachFromPowerUp(PowerUpEntity entity)
+        {
+            FakeBombData bulletData;
+            // TryGetValue guards against an entity that was never attached, so detaching twice
+            // does not put the same object in the pool twice.
+            if (entityData.TryGetValue(entity.Id, out bulletData))
+                Pool<FakeBombData>.Insert(bulletData);
+            entityData.Remove(entity.Id);
+            base.DetachFromPowerUp(entity);
+        }
+
+        public override void Update(PowerUpEntity entity)
+        {
+            // The indexer throws if Update runs for an entity that was not attached or was already
+            // detached.
+            FakeBombData bulletData = entityData[entity.Id];
+
+            // The skill level is read on every frame, so a level change during play alters the
+            // lifespan of bombs already placed.
+            if (entity.Stage.Timer.TimeSince(bulletData.startTime) > GameGlobals.PowerUp_FakeBombLifespan(ShopManager.Instance.SecondarySkillLevel))
+                entity.Stage.RemovePowerUpEntity(entity);
+        }
+    }
+}

@@ -1,0 +1,259 @@
+using System.IO;
+using Quasar;
+using Quasar.Animation;
+using Quasar.Awards;
+using Quasar.Configuration;
+using Quasar.Global;
+using Quasar.GUI;
+using Quasar.GUI.Elements;
+using Quasar.Input;
+using Quasar.Resources;
+using Quasar.Sounds;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using ZombieFootball.Config;
+using ZombieFootball.Definitions;
+using ZombieFootball.Template;
+using ZombieFootball.Spots;
+using Quasar.Grids;
+using ZombieFootball.Logic;
+using ZombieFootball.Shaders;
+using Microsoft.Xna.Framework.Input;
+using Quasar.Windows;
+using ZombieFootball.Sections;
+using ZombieFootball.Punishers;
+using ZombieFootball.Objectives;
+using Quasar.Render;
+using Quasar.Render.Passes;
+using ZombieFootball.PowerUps;
+using Microsoft.Xna.Framework.Content;
+using ZombieFootball.Enemies.Types;
+using ZombieFootball.Enemies.States;
+using Quasar.GameUtils.Game;
+using Quasar.Render.PostProcesses;
+using Quasar.Render.Shaders;
+using ZombieFootball.Textures;
+using Microsoft.Xna.Framework.Media;
+using ZombieFootball.Logic.GlobalAttributes;
+using ZombieFootball.Help;
+using ZombieFootball.Weapons;
+using ZombieFootball.Enemies.LifeBars;
+using Quasar.Screens;
+using Quasar.Windows.Elements;
+using ZombieFootball.Particles;
+using ZombieFootball.Particles.Emitters;
+using ZombieFootball.Particles.Updaters;
+using ZombieFootball.Items.Game;
+using ZombieFootball.Template.Windows;
+using ZombieFootball.Badlands.Particles;
+using ZombieFootball.Items.Game.Particles;
+using Quasar.Audios;
+using ZombieFootball.Settings;
+using Microsoft.Xna.Framework.Audio;
+using Quasar.GameUtils.Scores;
+using ZombieFootball.Scores;
+using ZombieFootball.Stats;
+using ZombieFootball.Badlands.Items.Gameplay;
+using Quasar.GameUtils.Template;
+using ZombieFootball.Items.Game.Obstacles;
+using Quasar.GameUtils.Awards;
+using Quasar.GameUtils.Sections;
+using Quasar.GameUtils.Awards.MobileNotifications;
+using Quasar.GameUtils.Awards.WindowsNotifications;
+using Quasar.GameUtils.Awards.Asa;
+using Quasar.GameUtils.Awards.AzureNotifications;
+using ZombieFootball.Adaptive;
+using ZombieFootball.Player;
+using ZombieFootball.Items.Game.Attacks;
+using ZombieFootball.Template.Dialogs;
+using Quasar.Language;
+using ZombieFootball.Survival.Sections;
+using ZombieFootball.Items.Game.HUD;
+using ZombieFootball.Logic.Mode.Arcade;
+using ZombieFootball.Template.Dialogs.Awards;
+
+namespace ZombieFootball
+{
+    public class ZombieFootballGame : BaseGame
+    {
+        public const string ContainerName = "ZombieFootball";
+
+        /// <summary>
+        /// ContainerName is passed to the base game.
+        /// </summary>
+        public ZombieFootballGame()
+            :base(ContainerName, false)
+        {
+        }
+
+        public override void LoadConfig()
+        {
+            GameConfig.LoadConfig();
+        }
+
+        public override void InitGame()
+        {
+            base.InitGame();
+            PlatformInterface.Instance.InitAwardManager();
+            // Runs once here and again every MainLoop.
+            GameScoreManager.Instance.Update();
+            AddExtraSection(AwardsSection.Instance);
+
+            // Stick input below 0.25 is treated as centered.
+            Gamepad.SetDeadZone(new Gamepad.DeadZoneSetting(0.25f));
+        }
+
+        /// <summary>
+        /// The background section is removed before every section load and added back after it,
+        /// unless the new section id is one that draws its own screen. Without the removal it would
+        /// pile up on each transition.
+        /// </summary>
+        protected override void LoadSection(GameSection section, bool initSection)
+        {
+            if (BGSection.HasInstance)
+            {
+                base.RemoveExtraSection(BGSection.Instance);
+            }
+            base.LoadSection(section, initSection);
+
+            switch (section.Id)
+            {
+                // These section ids show no shared background.
+                case 2:
+                case 3:
+                case 6:
+                case 9:
+                case 10:
+                    //no bg
+                    break;
+                default:
+                    //add bg
+                    Engine.Game.AddExtraSection(BGSection.Instance);
+                    break;
+            }
+        }
+
+        public override void MainLoop()
+        {
+            base.MainLoop();
+            AwardManager.Instance.Update();
+            GameScoreManager.Instance.Update();
+        }
+
+        protected override void LoadTemplate()
+        {
+            TemplateManager.Templates.AddTemplate(ExtendedGameTemplate.Template, new ExtendedGameTemplate());
+        }
+
+        protected override bool IsSignInSafe(PlayerIndex playerIndex, int state)
+        {
+            // Sign-in changes are refused during gameplay and while a simple message is on screen.
+            return state != GameState.GameSection && state != GameState.SimpleMessage;
+        }
+
+        protected override bool IsMenuState(int state)
+        {
+            // Every state but gameplay and how-to-play counts as a menu.
+            return state != GameState.GameSection && state != GameState.HowToPlay;
+        }
+
+        public override GameSection GetSection(int sectionId)
+        {
+            switch (sectionId)
+            {
+                case MenuSectionIds.Main:
+                    return new MainMenuSection();
+                case MenuSectionIds.Loading:
+                    return new LoadingSection();
+                case MenuSectionIds.Settings:
+                    return new SettingsSection();
+                case MenuSectionIds.Scores:
+                    return new HighScoresSection();
+                case MenuSectionIds.Extras:
+                    return new ExtrasSection();
+                case MenuSectionIds.Credits:
+                    // Credits and other games are given Extras as the section to return to.
+                    return new CreditsSection(MenuSectionIds.Extras);
+                case MenuSectionIds.OtherGames:
+                    return new OtherGamesSection(MenuSectionIds.Extras);
+                case MenuSectionIds.Shop:
+                    return new ShopSection();
+                default:
+                    return base.GetSection(sectionId);
+            }
+        }
+
+        protected override void PreloadThings()
+        {
+            Logic.Mode.Arcade.ShopManager x = ShopManager.Instance;
+            preloadAssetDir("Textures/GUI/");
+            preloadAssetDir("Layouts/");
+            preloadAssetDir("Textures/");
+            preloadAssetDir("MenuMusic/");
+            preloadAssetDir("Shaders/");
+            preloadAssetDir("Shaders/Particles/");
+            preloadAssetDir("Shaders/SpriteAnims/");
+            preloadAssetDir("Sounds/");
+            preloadAssetDir("Sounds/Enemies/");
+            preloadAssetDir("Sounds/Player/");
+            preloadAssetDir("Sounds/Powerups/");
+            preloadAssetDir("Sounds/Shots/");
+            preloadAssetDir("Sounds/Splat/");
+            preloadAssetDir("Textures/Credits/");
+            preloadAssetDir("Textures/HowToPlay/");
+            preloadAssetDir("Textures/HUD/");
+            preloadAssetDir("Textures/HUD/PowerUps/");
+            preloadAssetDir("Textures/OtherGames/");
+            preloadAssetDir("Textures/Awards/");
+            preloadAssetDir("Textures/Attacks/");
+            preloadAssetDir("Textures/Enemies/");
+            preloadAssetDir("Textures/Particles/");
+            preloadAssetDir("Textures/ShopItems/");
+            preloadAssetDir("Textures/Powerups/");
+            preloadAssetDir("SpriteAnims/");
+            // Looks up every compiled animation set by file name. For example, "Run.xnb" becomes
+            // the key "Run".
+            var info = new DirectoryInfo(Engine.ContentManager.RootDirectory + "/SpriteAnims/");
+            if (info.Exists)
+            {
+                var files = info.GetFiles("*.xnb");
+                foreach (var fi in files)
+                {
+                    string name = fi.Name;
+                    // Removes the 4 characters of ".xnb".
+                    name = name.Substring(0, name.Length - 4); //rem extension
+                    var set = SpriteAnimationManager.Sets[name];
+                }
+            }
+            preloadAssetDir("Particles/");
+            preloadAssetDir("Music/");
+            // The base preload runs after the game's own directories.
+            base.PreloadThings();
+        }
+
+        private static RenderPass2D aaPass;
+
+        /// <summary>
+        /// Built on first access at the back buffer size of that moment, then reused for the rest
+        /// of the run.
+        /// </summary>
+        public static RenderPass2D AntialiasPass
+        {
+            get
+            {
+                if (aaPass == null)
+                {
+                    aaPass = new AntialiasRenderPass(Engine.BackBufferSize, 4);
+                }
+                return aaPass;
+            }
+        }
+
+        public override void Dispose()
+        {
+            // Awards are saved before the base teardown.
+            AwardManager.Instance.Save();
+            base.Dispose();
+        }
+    }
+}
