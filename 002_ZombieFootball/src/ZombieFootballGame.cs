@@ -1,76 +1,33 @@
 using System.IO;
 using Quasar;
 using Quasar.Animation;
-using Quasar.Awards;
-using Quasar.Configuration;
 using Quasar.Global;
 using Quasar.GUI;
 using Quasar.GUI.Elements;
 using Quasar.Input;
-using Quasar.Resources;
-using Quasar.Sounds;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ZombieFootball.Config;
-using ZombieFootball.Definitions;
 using ZombieFootball.Template;
-using ZombieFootball.Spots;
-using Quasar.Grids;
 using ZombieFootball.Logic;
-using ZombieFootball.Shaders;
 using Microsoft.Xna.Framework.Input;
-using Quasar.Windows;
 using ZombieFootball.Sections;
-using ZombieFootball.Punishers;
-using ZombieFootball.Objectives;
 using Quasar.Render;
 using Quasar.Render.Passes;
-using ZombieFootball.PowerUps;
 using Microsoft.Xna.Framework.Content;
-using ZombieFootball.Enemies.Types;
-using ZombieFootball.Enemies.States;
 using Quasar.GameUtils.Game;
-using Quasar.Render.PostProcesses;
-using Quasar.Render.Shaders;
-using ZombieFootball.Textures;
 using Microsoft.Xna.Framework.Media;
-using ZombieFootball.Logic.GlobalAttributes;
-using ZombieFootball.Help;
-using ZombieFootball.Weapons;
-using ZombieFootball.Enemies.LifeBars;
-using Quasar.Screens;
-using Quasar.Windows.Elements;
-using ZombieFootball.Particles;
-using ZombieFootball.Particles.Emitters;
-using ZombieFootball.Particles.Updaters;
 using ZombieFootball.Items.Game;
-using ZombieFootball.Template.Windows;
-using ZombieFootball.Badlands.Particles;
-using ZombieFootball.Items.Game.Particles;
 using Quasar.Audios;
-using ZombieFootball.Settings;
 using Microsoft.Xna.Framework.Audio;
 using Quasar.GameUtils.Scores;
 using ZombieFootball.Scores;
-using ZombieFootball.Stats;
-using ZombieFootball.Badlands.Items.Gameplay;
 using Quasar.GameUtils.Template;
-using ZombieFootball.Items.Game.Obstacles;
 using Quasar.GameUtils.Awards;
 using Quasar.GameUtils.Sections;
-using Quasar.GameUtils.Awards.MobileNotifications;
-using Quasar.GameUtils.Awards.WindowsNotifications;
-using Quasar.GameUtils.Awards.Asa;
-using Quasar.GameUtils.Awards.AzureNotifications;
-using ZombieFootball.Adaptive;
-using ZombieFootball.Player;
-using ZombieFootball.Items.Game.Attacks;
-using ZombieFootball.Template.Dialogs;
 using Quasar.Language;
-using ZombieFootball.Survival.Sections;
 using ZombieFootball.Items.Game.HUD;
 using ZombieFootball.Logic.Mode.Arcade;
-using ZombieFootball.Template.Dialogs.Awards;
 
 namespace ZombieFootball
 {
@@ -173,7 +130,7 @@ namespace ZombieFootball
                     return new ExtrasSection();
                 case MenuSectionIds.Credits:
                     // Credits and other games are given Extras as the section to return to.
-                    return new CreditsSection(MenuSectionIds.Extras);
+                    return new Sections.CreditsSection(MenuSectionIds.Extras);
                 case MenuSectionIds.OtherGames:
                     return new OtherGamesSection(MenuSectionIds.Extras);
                 case MenuSectionIds.Shop:

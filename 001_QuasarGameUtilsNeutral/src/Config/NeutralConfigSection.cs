@@ -4,7 +4,6 @@ using Quasar.GameUtils.Config;
 using Quasar.GameUtils.Storage;
 using Quasar.GameUtils.Player;
 using Quasar.Global;
-using Quasar.Content;
 using Quasar.GameUtils.Neutral.Game;
 
 namespace Quasar.GameUtils.Neutral.Config

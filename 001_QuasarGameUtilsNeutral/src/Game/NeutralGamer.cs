@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Quasar.GameUtils.Game;
 
 namespace Quasar.GameUtils.Neutral.Game
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using Quasar.GUI;
-using Quasar.Debugging;
 using Quasar.Global;
 using Quasar.GameUtils.Scores;
 

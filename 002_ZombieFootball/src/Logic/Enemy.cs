@@ -3,18 +3,13 @@ using System.Collections.Generic;
 using FarseerPhysics;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
-using FarseerPhysics.Collision.Shapes;
-using FarseerPhysics.Collision;
-using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
-using Quasar.Graphics;
 using Quasar.Textures;
 using Quasar.Global;
 using Quasar.GameUtils;
 using Quasar;
 
-using ZombieFootball.Logic.VolatileAreas;
 using ZombieFootball.Logic.Waves;
 using ZombieFootball.Logic.Mode.Arcade;
 

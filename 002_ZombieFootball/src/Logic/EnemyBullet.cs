@@ -1,15 +1,10 @@
 using System;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
-using Quasar.Assets;
-using Quasar.Graphics;
 using Quasar.Items;
 using ZombieFootball.Logic.Waves;
 using Quasar.Meshes;
 using Quasar.Shaders;
-using IDrawable = Quasar.IDrawable;
-using Quasar.Monogame.Rendering;
-using Quasar.Math;
 using Quasar.Global;
 
 namespace ZombieFootball.Logic

@@ -1,6 +1,5 @@
 using System;
 using FarseerPhysics;
-using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Quasar.Global;
 using System;
 using System.Collections.Generic;
-using Quasar.Timing;
 using ZombieFootball.Config;
 using FarseerPhysics.Dynamics;
 

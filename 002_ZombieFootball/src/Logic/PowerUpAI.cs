@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.GameUtils.Logic.Modes.Roundless;
 using Quasar.Global;
-using Quasar.Math;
 using ZombieFootball.Logic.Mode.Arcade;
-using Quasar.GameUtils.Logic.Modes.Rounds;
 using ZombieFootball.Logic.PowerUp;
 
 namespace ZombieFootball.Logic

@@ -1,6 +1,5 @@
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
-using Quasar.Graphics;
 using Quasar.Items;
 
 namespace ZombieFootball.Logic

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
-using FarseerPhysics.Collision.Shapes;
 using Quasar.Global;
 using Quasar.GameUtils.Logic;
 using Quasar.GameUtils.Logic.Mode;
 using ZombieFootball.Logic.Waves;
 using ZombieFootball.Logic.PowerUp;
-using ZombieFootball.Logic.PowerUp.MissileAI;
 using ZombieFootball.Logic.Mode.Arcade;
 
 namespace ZombieFootball.Logic

@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.Assets;
 using Quasar.GameUtils.Logic;
 using Quasar.Global;
-using Quasar.Math;
 using ZombieFootball.Logic.Waves;
 
 namespace ZombieFootball.Logic

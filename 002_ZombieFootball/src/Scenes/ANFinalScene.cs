@@ -1,16 +1,10 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using NeutralGameLibrary.GameUtils.Easings;
-using NeutralGameLibrary.GameUtils.Graphics;
-using NeutralGameLibrary.GameUtils.Scenes.Transitions;
-using NeutralGameLibrary.GameUtils.Transitions;
 using Quasar;
 using Quasar.Audios;
 using Quasar.Behaviors;
-using Quasar.Buildings;
 using Quasar.Scenes;
-using Quasar.Util;
 using ZombieFootball.Items.Game;
 using ZombieFootball.Logic;
 

@@ -1,30 +1,18 @@
 using System;
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.Sounds;
-using Quasar.Devices;
 using Quasar.Items._2D;
-using Quasar.Items._3D;
 using Quasar.Global;
 using Quasar.Elements.Cameras;
 using Quasar.Scenes;
-using Quasar.Maps._2D;
 using Quasar.GUI;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Screens;
 using Quasar.Animation;
-using Quasar.Global.Debug;
-using Quasar.Style.Transitions;
-using Quasar.Screens.Transitions;
 using FarseerPhysics.Factories;
 using Quasar.Particles;
-using Quasar.Scenes.Systems;
-using Quasar.Animation.Transformations;
-using Quasar.Style;
 using Quasar.Textures;
 using Quasar.Shaders;
-using Quasar.Items._2D.UI;
 using Rectangle = Quasar.Items._2D.Rectangle;
 
 namespace ZombieFootball.Scenes {

@@ -10,8 +10,6 @@ using Quasar.Elements;
 using Quasar.Global;
 using Quasar.Particles;
 using Quasar.Physics;
-using Quasar.Physics.Colliders;
-using Quasar.Scenes.Transitions;
 using Quasar.Shaders;
 using Quasar.Textures;
 using ZombieFootball.Items.Game;
@@ -590,7 +588,7 @@ namespace ZombieFootball.Scenes
                 // more; at 10 alive it is 5 + (2 − 5) × 0.5 = 3.5 s, assuming Interpolate is
                 // linear.
                 var interval = GameMath.Interpolate(5f, 2f, GameMath.Clamp(0f, 1f, aliveCount / 20.0f));
-                if (stage.Timer.TimeSince(this.lastGrowl) > interval)
+                if (stage.Timer.TotalTimeSeconds - this.lastGrowl > interval)
                 {
                     // Chooses the randIndex-th living enemy in list order, which gives each living
                     // enemy the same chance.

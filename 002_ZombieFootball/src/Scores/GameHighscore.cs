@@ -1,12 +1,13 @@
 using System;
 using Quasar.GameUtils.Scores;
+using Quasar.GameUtils.Neutral.Scores;
 using Quasar.Language;
 using Quasar.Global;
 using System.Text;
 
 namespace ZombieFootball.Scores
 {
-	class GameHighscore : WebHighscore, 
+	class GameHighscore : NeutralHighscore, 
 			IComparable<GameHighscore>, IEquatable<GameHighscore>,
 			ISimpleHighscore
 	{

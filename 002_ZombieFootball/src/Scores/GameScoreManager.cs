@@ -1,15 +1,15 @@
 using System;
 using Microsoft.Xna.Framework;
-using Quasar.Devices.Network;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Player;
 using Quasar.GameUtils.Scores;
+using Quasar.GameUtils.Neutral.Scores;
 using Quasar.Global;
 using Quasar.Language;
 
 namespace ZombieFootball.Scores
 {
-	class GameScoreManager : HTTPScoreManager<GameHighscore>
+	class GameScoreManager : NeutralScoreManager<GameHighscore>
 	{
 		public const int HIGHSCORE_ID = 3;
 
@@ -39,7 +39,7 @@ namespace ZombieFootball.Scores
 		}
 
 		protected GameScoreManager(int leaderboardId)
-			: base(leaderboardId, new GameScoreOrganizer())
+			: base(new GameScoreOrganizer())
 		{
 			storeGlobalData = false;
 			storeLocalData = false;

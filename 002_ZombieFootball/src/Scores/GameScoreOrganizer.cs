@@ -1,8 +1,6 @@
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Scores;
-using Quasar.GameUtils.TrialMode;
 using Quasar.Language;
-using Quasar.Content;
 using Quasar.Global;
 using Microsoft.Xna.Framework;
 

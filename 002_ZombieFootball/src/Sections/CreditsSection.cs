@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Drawing;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Template;
 using Quasar.GameUtils.Template.Controls;

@@ -10,15 +10,9 @@ using Quasar.GameUtils.Game;
 using ZombieFootball.Template;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Textures;
-using ZombieFootball.GUI.Themes;
-using Quasar.GUI.Controls.DataControls;
-using Quasar.GUI.Controls.DrawingControls;
 using Quasar.Language;
-using Quasar.GUI.Controls.TextControls;
 using Quasar.Input;
-using Quasar.GameUtils.Player.Awards;
 using Quasar.GameUtils.Player;
-using Quasar.Input.Map;
 
 namespace ZombieFootball.Sections
 {

@@ -4,21 +4,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using Quasar.GUI;
+using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.Graphics;
-using Quasar.Graphics.Materials;
-using Quasar.Graphics.Models;
-using Quasar.Graphics.Textures;
 using Quasar.Meshes.Text;
 using Quasar.Global;
-using Quasar.Graphics.Animation;
-using Quasar.Graphics.Scene.Cameras;
-using Quasar.Graphics.Displays;
 
 using Quasar.GameUtils;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Player;
-using Quasar.GameUtils.GUIUtils;
 using Quasar.GameUtils.Sections;
 
 using Quasar.Language;
@@ -39,7 +32,7 @@ namespace ZombieFootball.Sections
 		const string AntialiasSelector = MainGroup + "/Antialias";
 		const string FullscreenSelector = MainGroup + "/Fullscreen";
 
-		public GraphicsSettingsSection() : base((int)GameSection.Graphics, "Graphics")
+		public GraphicsSettingsSection() : base((int)ExtendedGameState.Graphics, "Graphics")
 		{
 			// fill resolutions
 			FillResolutions();
@@ -234,13 +227,13 @@ namespace ZombieFootball.Sections
 			}
 			else
 			{
-				BaseGame.Instance.NextGameSectionId = (int) GameSection.Main;
+				BaseGame.Instance.NextGameSectionId = (int) MenuSectionIds.Main;
 			}
 		}
 
 		private void OnGraphicsMessage(DialogResult result, PlayerIndex whoPressed)
 		{
-			BaseGame.Instance.NextGameSectionId = (int)GameSection.Main;
+			BaseGame.Instance.NextGameSectionId = (int)MenuSectionIds.Main;
 		}
 
 		public override void MainLoop()

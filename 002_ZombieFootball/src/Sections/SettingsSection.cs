@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 using Quasar;
 using Quasar.GameUtils.Sections;
-using Quasar.GameUtils.Render;
 using Quasar.GameUtils.Game;
 using Quasar.Global;
 using Quasar.Language;

@@ -1,76 +1,31 @@
 using Quasar;
 using Quasar.Scenes;
-using Quasar.Sections;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Logic.Mode;
 using Microsoft.Xna.Framework;
-using Quasar.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using ZombieFootball.Logic;
 using ZombieFootball.Scenes;
 using Quasar.GUI;
-using Quasar.GUI.Layouts;
-using Quasar.GUI.Effects;
 using Quasar.Language;
 using Quasar.Textures;
-using Quasar.Storage.Controls;
-using QuasarGameUtils.GUI;
-using Quasar.Sounds;
 using Quasar.Render;
 using ZombieFootball.Logic.Mode.Arcade;
 using Quasar.GUI.Controls;
-using Quasar.GUI.Controls.Primitives;
 using Quasar.Input;
-using Quasar.Storage;
-using Quasar.Modifiers;
-using Quasar.Factories;
 using Quasar.GUI.Controls.GroupControls;
-using QuasarGameUtils.Render;
-using Quasar.GUI.Style;
-using QuasarGameUtils.GUI.Layouts;
 using Quasar.Global;
 using Quasar.GameUtils.Storage;
 using Quasar.GameUtils.Logic;
-using QuasarGameUtils.XboxLive.Arcade;
 using Quasar.GameUtils.Player;
-using Quasar.GameUtils.Graphics;
-using Quasar.Sounds.Tasks;
-using Quasar.Sounds.Cue;
-using Quasar.Sounds.Bank;
-using Quasar.Sounds.Banks;
 using Quasar.GameUtils.Awards;
 using Quasar.GameUtils.Game;
-using Quasar.GameUtils.GUI;
-using Quasar.GameUtils.Leaderboard;
-using Quasar.GameUtils.AppState;
-using Quasar.GameUtils.GUI.Records;
-using Quasar.GameUtils.Online;
-using QuasarGameUtils.Desktop;
-using Quasar.GameUtils.Logic.Mode.Arcade;
-using Quasar.GameUtils.Sids;
-using Quasar.Animations;
-using QuasarGameUtils;
-using Quasar.Audio.Controls;
-using ZombieFootball.Scenes.PP;
-using Quasar.Audio.FMOD.Instance;
-using Quasar.Global.Controllers;
-using ZombieFootball.Logic.Bonus;
-using ZombieFootball.Components;
-using ZombieFootball.Logic.Input;
-using ZombieFootball.GUI;
-using ZombieFootball.GUI.Layouts;
-using ZombieFootball.GUI.Layouts.Arcade;
-using ZombieFootball.Scenes.TrawlerAnimation;
 using ZombieFootball.Template;
-using ZombieFootball.Template.Scenes;
 using ZombieFootball.Template.Controls;
 
 namespace ZombieFootball.Sections
@@ -106,15 +61,15 @@ namespace ZombieFootball.Sections
             // Each item uses the same texture for both image slots. Descriptions that name a
             // button get its gamepad glyph filled into the {0} placeholder, so the button named
             // here must match the one that actually triggers the move.
-            shop.AddItem(TextureManager.Textures["ShopItems/ItemCharged"], TextureManager.Textures["ShopItems/ItemCharged"], LanguageExtender.Translate("CHARGED_ATTACK"), string.Format(LanguageExtender.Translate("CHARGED_ATTACK_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.ButtonA)), ShopManager.ShopCategory.Charge);
-            shop.AddItem(TextureManager.Textures["ShopItems/ItemDash"], TextureManager.Textures["ShopItems/ItemDash"], LanguageExtender.Translate("DASH"), string.Format(LanguageExtender.Translate("DASH_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.ButtonA)), ShopManager.ShopCategory.Dash);
+            shop.AddItem(TextureManager.Textures["ShopItems/ItemCharged"], TextureManager.Textures["ShopItems/ItemCharged"], LanguageExtender.Translate("CHARGED_ATTACK"), string.Format(LanguageExtender.Translate("CHARGED_ATTACK_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.A)), ShopManager.ShopCategory.Charge);
+            shop.AddItem(TextureManager.Textures["ShopItems/ItemDash"], TextureManager.Textures["ShopItems/ItemDash"], LanguageExtender.Translate("DASH"), string.Format(LanguageExtender.Translate("DASH_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.A)), ShopManager.ShopCategory.Dash);
             shop.AddItem(TextureManager.Textures["ShopItems/ItemHealth"], TextureManager.Textures["ShopItems/ItemHealth"], LanguageExtender.Translate("HEALTH"), LanguageExtender.Translate("HEALTH_DESCRIPTION"), ShopManager.ShopCategory.Health);
-            shop.AddItem(TextureManager.Textures["ShopItems/ItemPrimarySkill"], TextureManager.Textures["ShopItems/ItemPrimarySkill"], LanguageExtender.Translate("PRIMARY_SKILL"), string.Format(LanguageExtender.Translate("PRIMARY_SKILL_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.ButtonY)), ShopManager.ShopCategory.PrimarySkill);
-            shop.AddItem(TextureManager.Textures["ShopItems/ItemSecondarySkill"], TextureManager.Textures["ShopItems/ItemSecondarySkill"], LanguageExtender.Translate("SECONDARY_SKILL"), string.Format(LanguageExtender.Translate("SECONDARY_SKILL_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.ButtonB)), ShopManager.ShopCategory.SecondarySkill);
+            shop.AddItem(TextureManager.Textures["ShopItems/ItemPrimarySkill"], TextureManager.Textures["ShopItems/ItemPrimarySkill"], LanguageExtender.Translate("PRIMARY_SKILL"), string.Format(LanguageExtender.Translate("PRIMARY_SKILL_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.Y)), ShopManager.ShopCategory.PrimarySkill);
+            shop.AddItem(TextureManager.Textures["ShopItems/ItemSecondarySkill"], TextureManager.Textures["ShopItems/ItemSecondarySkill"], LanguageExtender.Translate("SECONDARY_SKILL"), string.Format(LanguageExtender.Translate("SECONDARY_SKILL_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.B)), ShopManager.ShopCategory.SecondarySkill);
             // This description is passed without string.Format, so its {0} placeholder is not
             // filled in here.
             shop.AddItem(TextureManager.Textures["ShopItems/ItemArmor"], TextureManager.Textures["ShopItems/ItemArmor"], LanguageExtender.Translate("PROTECTION"), LanguageExtender.Translate("PROTECTION_DESCRIPTION_{0}"), ShopManager.ShopCategory.Protection);
-            shop.AddItem(TextureManager.Textures["ShopItems/ItemThrow"], TextureManager.Textures["ShopItems/ItemThrow"], LanguageExtender.Translate("THROW"), string.Format(LanguageExtender.Translate("THROW_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.ButtonX)), ShopManager.ShopCategory.ThrowCombo);
+            shop.AddItem(TextureManager.Textures["ShopItems/ItemThrow"], TextureManager.Textures["ShopItems/ItemThrow"], LanguageExtender.Translate("THROW"), string.Format(LanguageExtender.Translate("THROW_DESCRIPTION_{0}"), DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.X)), ShopManager.ShopCategory.ThrowCombo);
 
             // The shop is added before the instructions, so it comes first in the layout's control
             // list.
@@ -155,7 +110,7 @@ namespace ZombieFootball.Sections
         /// </summary>
         private void Back()
         {
-            ExtendedGameTemplate.Template.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.End;
+            BaseGame.Instance.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.End;
         }
 
         /// <summary>

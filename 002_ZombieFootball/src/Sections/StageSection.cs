@@ -3,78 +3,34 @@ using System.Collections.Generic;
 using System.Linq;
 using Quasar;
 using Quasar.Scenes;
-using Quasar.Sections;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Logic.Mode;
 using Microsoft.Xna.Framework;
-using Quasar.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using ZombieFootball.Logic;
 using ZombieFootball.Logic.Mode;
 using ZombieFootball.Scenes;
 using ZombieFootball.Template;
 using Quasar.GUI;
-using Quasar.GUI.Layouts;
-using Quasar.GUI.Effects;
 using Quasar.Language;
 using Quasar.Textures;
-using Quasar.Storage.Controls;
-using QuasarGameUtils.GUI;
-using Quasar.Sounds;
 using Quasar.Render;
 using ZombieFootball.Logic.Mode.Arcade;
 using Quasar.GUI.Controls;
-using Quasar.GUI.Controls.Primitives;
 using Quasar.Input;
-using Quasar.Storage;
-using Quasar.Modifiers;
-using Quasar.Factories;
 using Quasar.GUI.Controls.GroupControls;
-using QuasarGameUtils.Render;
-using Quasar.GUI.Style;
-using QuasarGameUtils.GUI.Layouts;
 using Quasar.Global;
 using Quasar.GameUtils.Storage;
 using Quasar.GameUtils.Logic;
-using QuasarGameUtils.XboxLive.Arcade;
 using Quasar.GameUtils.Player;
-using Quasar.GameUtils.Graphics;
 using Quasar.GameUtils.Audio;
-using Quasar.Sounds.Tasks;
-using Quasar.Sounds.Cue;
-using Quasar.Sounds.Bank;
-using Quasar.Sounds.Banks;
 using Quasar.GameUtils.Awards;
 using Quasar.GameUtils.Game;
-using Quasar.GameUtils.GUI;
-using Quasar.GameUtils.Leaderboard;
-using Quasar.GameUtils.AppState;
-using Quasar.GameUtils.GUI.Records;
-using Quasar.GameUtils.Online;
-using QuasarGameUtils.Desktop;
-using Quasar.GameUtils.Logic.Mode.Arcade;
-using Quasar.GameUtils.Sids;
-using Quasar.Animations;
-using QuasarGameUtils;
-using Quasar.Audio.Controls;
-using ZombieFootball.Scenes.PP;
-using Quasar.Audio.FMOD.Instance;
-using Quasar.Global.Controllers;
-using ZombieFootball.Logic.Bonus;
-using ZombieFootball.Components;
-using ZombieFootball.Logic.Input;
-using ZombieFootball.GUI;
-using ZombieFootball.GUI.Layouts;
-using ZombieFootball.GUI.Layouts.Arcade;
-using ZombieFootball.Scenes.TrawlerAnimation;
 
 namespace ZombieFootball.Sections
 {
@@ -291,17 +247,17 @@ namespace ZombieFootball.Sections
                     switch (action)
                     {
                         case HUDScene.EFinishAction.Retry:
-                            ExtendedGameTemplate.Template.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.StageRetry;
+                            BaseGame.Instance.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.StageRetry;
                             break;
                         case HUDScene.EFinishAction.Continue:
-                            ExtendedGameTemplate.Template.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.End;
+                            BaseGame.Instance.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.End;
                             break;
                         case HUDScene.EFinishAction.Shop:
                             AwardManager.Instance.UnlockAward(stage.Player.Owner, "window_shopping");
-                            ExtendedGameTemplate.Template.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.Shop;
+                            BaseGame.Instance.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.Shop;
                             break;
                         default:
-                            ExtendedGameTemplate.Template.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.End;
+                            BaseGame.Instance.NextGameSectionId = (int)ExtendedGameTemplate.ZombieFootballSections.End;
                             break;
                     }
                     break;
@@ -356,7 +312,7 @@ namespace ZombieFootball.Sections
 
                 ZombieFootball.Logic.Player player = stage.Player;
 
-                if (player.InputGroup.IsPressed((int)ZombieFootball.Logic.Input.InputCodes.Start))
+                if (player.InputGroup.IsPressed((int)ZombieFootball.Logic.Player.InputCodes.Pause))
                 {
                     guideCausedPause = false;
                     InputManager.SetForcedPlayerIndex(player.Owner);

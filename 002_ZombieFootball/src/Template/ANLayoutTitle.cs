@@ -1,7 +1,9 @@
 using System;
+using Quasar;
 using Quasar.Elements;
 using Microsoft.Xna.Framework;
 using Quasar.Items._2D;
+using Rectangle = Quasar.Items._2D.Rectangle;
 using Quasar.GameUtils.Template;
 using Quasar.Meshes.Text;
 using Quasar.GUI;

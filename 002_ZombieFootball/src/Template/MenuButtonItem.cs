@@ -1,5 +1,6 @@
 using System;
 using Quasar;
+using Quasar.GUI;
 using Quasar.Global;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Elements;

@@ -5,15 +5,9 @@ using Microsoft.Xna.Framework.Input;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GameUtils.GUIUtils;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Template;
-using Quasar.Graphics;
-using Quasar.Graphics.Models;
-using Quasar.Content.Builder.Models;
-using Quasar.Graphics.Materials;
 using Quasar.Meshes.Text;
-using Quasar.Graphics.Animation;
 
 namespace ZombieFootball.Template
 {

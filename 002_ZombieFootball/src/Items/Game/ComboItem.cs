@@ -5,7 +5,6 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Behaviors;
-using Quasar.Components;
 using Quasar.Global;
 using Quasar.Meshes.Text;
 using ZombieFootball.Logic;

@@ -6,12 +6,9 @@ using Quasar.Animation;
 using Quasar.Behaviors;
 using Quasar.Elements;
 using Quasar.Global;
-using Quasar.Physics.Colliders;
-using Quasar.Physics.Controllers;
 using Quasar.Shaders;
 using Quasar.Textures;
 using ZombieFootball.Logic;
-using ZombieFootball.Logic.EnemyBehaviors;
 
 namespace ZombieFootball.Items.Game
 {

@@ -2,7 +2,6 @@ using ZombieFootball.Logic;
 using Quasar;
 using Quasar.Meshes;
 using Quasar.Global;
-using Quasar.Materials;
 using Quasar.Textures;
 using Quasar.Shaders;
 using Quasar.Behaviors;

@@ -4,15 +4,10 @@ using Quasar;
 using Quasar.Animation;
 using Quasar.Audios;
 using Quasar.Behaviors;
-using Quasar.Drawing;
-using Quasar.Drawing.Interacting;
 using Quasar.Elements;
 using Quasar.Global;
-using Quasar.Interfaces;
-using Quasar.Objects.Properties;
 using Quasar.Particles;
 using Quasar.Textures;
-using Quasar.Timers;
 using ZombieFootball.Logic;
 
 namespace ZombieFootball.Items.Game
@@ -264,9 +259,9 @@ namespace ZombieFootball.Items.Game
                 shieldParticles.EnableEmitters = false;
             }
 
-            // Only the idle state chooses animations here; in other states the animation set by
-            // events, such as throw or death, runs on without being replaced.
-            if (player.State == Player.PlayerState.Idle)
+            // Only a living player chooses animations here; once dead, the death animation set by
+            // its event runs on without being replaced.
+            if (player.State == Player.PlayerState.Alive)
             {
                 // While charging, the charge effects and animation from OnChargeStart are left as
                 // they are.

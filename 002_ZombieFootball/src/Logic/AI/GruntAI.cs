@@ -45,7 +45,7 @@ namespace ZombieFootball.Logic.AI
             }
             else
             {
-                var fp = enemy.Stage.GetNearestFakePlayer(enemy);
+                Entity fp = enemy.Stage.GetNearestFakePlayer(enemy);
                 // When no fake player exists, the real player is the target.
                 if (fp == null) fp = enemy.Stage.Player;
                 toPlayer = fp.Position - enemy.Position;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Logic;
 using Quasar.Global;
-using ZombieFootball.Logic.Controllers;
 using ZombieFootball.Logic.Mode.Arcade;
 
 namespace ZombieFootball.Logic.PowerUp

@@ -12,7 +12,6 @@ using Quasar.Language;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Textures;
-using Quasar.Global.Color;
 using ZombieFootball.Template;
 
 namespace ZombieFootball.Items.Game.HUD

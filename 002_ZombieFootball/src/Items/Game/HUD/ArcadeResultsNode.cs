@@ -4,19 +4,14 @@ using Quasar;
 using Quasar.Global;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Game;
-using Quasar.Menus;
-using Quasar.GameUtils.Menus;
 using Quasar.Textures;
-using Quasar.Graphics;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.GameUtils.Meshes;
 using Quasar.Input;
 using Quasar.Audios;
 using Microsoft.Xna.Framework;
-using Quasar.Meshes.Modifiers;
 using Quasar.Language;
-using Quasar.Audios.Music;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Template;
 
@@ -89,7 +84,7 @@ namespace ZombieFootball.Items.Game.HUD
 
 			// The ranking label and its value exist only in Normal mode. Show checks worldRanking
 			// for null to match.
-			if (GameManager.GameMode == GameMode.Normal) {
+			if (GameManager.GameMode == (int)ZombieFootball.Logic.Mode.GameMode.ArcadeSolo) {
 				tm = new TextMesh (GameTemplate.StandardFont, new TextDrawProperties (1.0f, new Vector2 (-275, -35), HorizontalAlignment.Left), 40);
 				tm.Text = "WORLD_RANKING".Translate ();
 				scoreChartItem.addMesh (tm);
@@ -113,7 +108,7 @@ namespace ZombieFootball.Items.Game.HUD
 			totalMoney = new TextMesh (GameTemplate.StandardFont, new TextDrawProperties (1.0f, new Vector2 (275, 15), HorizontalAlignment.Right), 40);
 			scoreChartItem.addMesh (totalMoney);
 
-			if (GameManager.GameMode == GameMode.Normal) {
+			if (GameManager.GameMode == (int)ZombieFootball.Logic.Mode.GameMode.ArcadeSolo) {
 				worldRanking = new TextMesh (GameTemplate.StandardFont, new TextDrawProperties (1.0f, new Vector2 (275, -35), HorizontalAlignment.Right), 40);
 				scoreChartItem.addMesh (worldRanking);
 			}
@@ -251,7 +246,7 @@ namespace ZombieFootball.Items.Game.HUD
 						
 						// The friend notification is handled here and does not go through
 						// OnConfirm, so the overlay stays open.
-						if (PlatformInterface.Instance.HasMessaging && GameManager.GameMode == GameMode.Normal) {
+						if (PlatformInterface.Instance.HasMessaging && GameManager.GameMode == (int)ZombieFootball.Logic.Mode.GameMode.ArcadeSolo) {
 							PlayerIndex playerIndex = PlayerIndex.One;
 							if (InputManager.MenuTerciary (out playerIndex)) {
 								GameScoreManager.Instance.ScoreOrganizer.NotifyScores (playerIndex);

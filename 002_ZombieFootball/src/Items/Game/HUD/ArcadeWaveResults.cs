@@ -8,7 +8,6 @@ using Quasar.Meshes.Text;
 using Quasar.Scenes;
 using Quasar.Global;
 using Quasar;
-using Quasar.Pool.Pooling;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;

@@ -3,17 +3,13 @@ using Quasar;
 using Quasar.Audios;
 using Quasar.Render;
 using Quasar.Textures;
-using ZombieFootball.Items.Game.Particles;
 using ZombieFootball.Logic;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Input;
 using Quasar.Language;
 using Quasar.Global;
-using ZombieFootball.Logic.GlobalAttributes;
-using Quasar.Global.Helpers;
 using ZombieFootball.Logic.Mode.Arcade;
 using Quasar.Elements.Cameras;
-using Quasar.Templates;
 
 namespace ZombieFootball.Items.Game.HUD
 {

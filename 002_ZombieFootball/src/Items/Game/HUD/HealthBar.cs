@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar;
-using Quasar.Drawing;
 using Quasar.Meshes;
 using Quasar.Textures;
 using System;

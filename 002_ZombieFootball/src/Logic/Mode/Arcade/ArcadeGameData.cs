@@ -1,13 +1,10 @@
 using System;
 using Microsoft.Xna.Framework;
-using Quasar.Content;
 using Quasar.GameUtils.Awards;
 using Quasar.GameUtils.Logic;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Scores;
 using Quasar.Language;
-using Quasar.Modules.Audio;
-using Quasar.Physics.Bodies;
 using ZombieFootball.Logic.Mode.Arcade.Solo;
 using ZombieFootball.Scores;
 

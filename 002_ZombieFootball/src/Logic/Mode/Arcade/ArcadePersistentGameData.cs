@@ -1,27 +1,15 @@
 using Quasar.GameUtils.Logic.Mode;
-using ZombieFootball.Logic.Goal;
 using Quasar.GameUtils.Logic;
 using Quasar.Global;
 using Quasar;
-using Quasar.GameUtils.Online;
-using Quasar.GameUtils.Statistics;
-using Quasar.GameUtils.Leaderboard;
 using Quasar.GameUtils.Player;
-using Quasar.Sids;
-using Quasar.GameUtils.Sids;
-using Quasar.Sids.Tasks;
 using Quasar.GameUtils.Awards;
-using Quasar.GameUtils.Controllers;
 using Quasar.Input;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Storage;
 using Quasar.GameUtils.Audio;
-using Quasar.Dependencies.System.Core;
-using QuasarGameUtils.XboxLive.Arcade;
-using QuasarGameUtils.TrophySystem;
 using Quasar.GUI;
 using Quasar.GameUtils;
-using ZombieFootball.GUI;
 using Quasar.Language;
 
 namespace ZombieFootball.Logic.Mode.Arcade

@@ -4,13 +4,10 @@ using System.IO.IsolatedStorage;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.Content;
 using Quasar.Global;
 using Quasar.GameUtils.Awards;
-using Quasar.GameUtils.Content;
 using Quasar.GameUtils.Logic;
 using Quasar.GameUtils.Storage;
-using Quasar.Storage;
 
 namespace ZombieFootball.Logic.Mode.Arcade
 {
