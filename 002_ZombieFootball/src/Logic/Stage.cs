@@ -331,6 +331,9 @@ namespace ZombieFootball.Logic
                     removePendingEnemyBullets.Add(b);
             }
 
+            foreach (ItemDrop d in itemDrops)
+                d.Update();
+
             // This is indexed for the same reason as the enemy loop: PerformTurretShot and the
             // other Perform methods append to powerUpEntities.
             for (int i = 0; i < powerUpEntities.Count; i++)

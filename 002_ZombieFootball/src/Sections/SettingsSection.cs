@@ -73,7 +73,6 @@ namespace ZombieFootball.Sections
             Selector selector = this.Layout.GetControl(VibrationSelector) as Selector;
             // Pressing the selector itself leaves the screen in the same way as cancel.
             selector.OnInteraction += this.OnCancel;
-            selector.OnChange += this.OnVibrationChange;
 
             // The option values 0 and 1 are what Apply compares against: 1 means vibration is on.
             selector.addOption(0, LanguageManager.Texts["OFF"]);
@@ -82,6 +81,7 @@ namespace ZombieFootball.Sections
             // Writing CurrentOption here happens before the vibration change handler is attached,
             // so it does not trigger a test rumble.
             selector.CurrentOption = GameConfig.VibrationEnabled ? 1 : 0;
+            selector.OnChange += this.OnVibrationChange;
         }
 
         /// <summary>

@@ -433,18 +433,17 @@ namespace Quasar.Input
         }
 
         /// <summary>
-        /// Asks for a rumble of ms milliseconds when vibration is enabled. Nothing shakes: the
-        /// request is only kept.
+        /// Asks for a rumble of ms milliseconds. Nothing shakes: the request is only kept. It is
+        /// kept whatever VibrationEnabled says, because the settings' test rumble asks for it
+        /// while the new choice is not applied yet.
         /// </summary>
         public void vibrateFor(float left, float right, int ms)
         {
-            if (!vibrationEnabled)
-                return;
-            vibrateUntil = Environment.TickCount64 + ms;
+            vibrateUntil = Quasar.Global.Timer.Now() + ms;
         }
 
         /// <summary>
-        /// Tick count (ms) at which the last asked rumble ends; 0 when none was asked.
+        /// Time (Timer ms) at which the last asked rumble ends; 0 when none was asked.
         /// </summary>
         internal long VibrateUntil { get { return vibrateUntil; } }
     }

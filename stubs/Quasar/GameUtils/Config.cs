@@ -55,12 +55,15 @@ namespace Quasar.GameUtils.Config
         }
 
         /// <summary>
-        /// Reads the file, applies every section, and writes the file when it could not be read
-        /// (so a first run creates it with the defaults).
+        /// Sets every item to its default, reads the file, applies every section, and writes the
+        /// file when it could not be read (so a first run creates it with the defaults).
         /// </summary>
         public void Load()
         {
             fileRead = false;
+            foreach (ConfigSection section in sections)
+                foreach (ConfigParameter item in section.Items)
+                    item.Reset();
             StorageManager.Instance.Exec(ReadFile, null, StorageManager.IOType.Load);
             foreach (ConfigSection section in sections)
                 section.Apply();
@@ -185,6 +188,8 @@ namespace Quasar.GameUtils.Config
 
         internal abstract void TryParse(string text);
 
+        internal abstract void Reset();
+
         public static ConfigParameter<string> CreateStringParameter(string name, string defaultValue)
         {
             return new ConfigParameter<string>(name, "string", defaultValue);
@@ -209,11 +214,18 @@ namespace Quasar.GameUtils.Config
     public class ConfigParameter<T> : ConfigParameter
     {
         private readonly string typeName;
+        private readonly T defaultValue;
 
         internal ConfigParameter(string name, string typeName, T defaultValue)
             : base(name)
         {
             this.typeName = typeName;
+            this.defaultValue = defaultValue;
+            Value = defaultValue;
+        }
+
+        internal override void Reset()
+        {
             Value = defaultValue;
         }
 

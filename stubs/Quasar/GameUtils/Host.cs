@@ -20,6 +20,7 @@ namespace Quasar.Global
         private readonly GraphicsDeviceManager graphics;
         private BaseGame game;
         private bool disposed;
+        private bool drawn = true;
 
         public XNAGame()
         {
@@ -57,6 +58,11 @@ namespace Quasar.Global
 
         protected override void Update(GameTime gameTime)
         {
+            // One MainLoop for each Draw: the catch-up updates of the fixed time step after a slow
+            // frame would run frames that are never rendered (their text never reaches the console).
+            if (!drawn)
+                return;
+            drawn = false;
             Timer.DefaultTimer.Clock();
             GamePadState[] pads = new GamePadState[]
             {
@@ -76,6 +82,7 @@ namespace Quasar.Global
 
         protected override void Draw(GameTime gameTime)
         {
+            drawn = true;
             GraphicsDevice.Clear(Color.Black);
             game.Render();
             base.Draw(gameTime);

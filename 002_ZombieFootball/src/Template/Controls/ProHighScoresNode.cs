@@ -162,6 +162,21 @@ namespace ZombieFootball.Template.Controls
         }
 
         /// <summary>
+        /// Fills the rows (place, name, score) with the selector's entries, best first.
+        /// </summary>
+        protected override void DoUpdate()
+        {
+            IList<GameHighscore> rows = selector.Rows;
+            for (int i = 0; i < entries.Count && i < rows.Count; i++)
+            {
+                entries[i].pos.Text = (i + 1).ToString();
+                entries[i].gamertag.Text = rows[i].Gamertag;
+                entries[i].score.Text = Quasar.Global.GameMath.LongToString(rows[i].Score, "#,0");
+            }
+            base.DoUpdate();
+        }
+
+        /// <summary>
         /// Release all resources obtained by this object.
         /// </summary>
         public override void Dispose()

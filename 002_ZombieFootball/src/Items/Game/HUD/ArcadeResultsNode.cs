@@ -183,18 +183,18 @@ namespace ZombieFootball.Items.Game.HUD
 
 			// The StringBuilder is reset so repeated Shows do not append prompts twice.
 			buttonsText.StringBuilder.Length = 0;
-			buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Back));
+			buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Interact));
 			buttonsText.StringBuilder.Append ("RETRY".Translate ());
 			buttonsText.StringBuilder.Append ("  ");
 			buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Cancel));
 			buttonsText.StringBuilder.Append ("EXIT".Translate ());
 			buttonsText.StringBuilder.Append ("  ");
-			buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Interact));
+			buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Secondary));
 			buttonsText.StringBuilder.Append ("SHOP".Translate ());
 			if (PlatformInterface.Instance.HasMessaging)
 			{
 				buttonsText.StringBuilder.Append ("  ");
-				buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Secondary));
+				buttonsText.StringBuilder.Append (InputManager.GetInputGlyph (InputManager.MenuInputCodes.Terciary));
 				buttonsText.StringBuilder.Append ("NOTIFY_FRIENDS_SHORT".Translate ());
 			}
 		}
@@ -229,9 +229,9 @@ namespace ZombieFootball.Items.Game.HUD
 					this.buttonsText.Diffuse = Vector3.One;
 					this.buttonsText.Alpha = 1.0f;
 					if (OnConfirm != null) {
-						// The action each prompt is mapped to follows the InputManager methods
-						// called here, not the prompt order built in Show. Several actions can
-						// fire in one frame if several inputs read true.
+						// Each action is read from the input whose glyph Show puts before its
+						// prompt. Several actions can fire in one frame if several inputs read
+						// true.
 						if (InputManager.MenuCancel ()) {
 							OnConfirm (HUDScene.EFinishAction.Continue);
 						}
