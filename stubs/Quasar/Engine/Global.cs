@@ -424,25 +424,14 @@ namespace Quasar.Global
     /// </summary>
     public abstract class Audio
     {
-        private static float soundVolume = 1f;
-        private static float musicVolume = 1f;
-
         protected Audio()
         {
             Speed = 1f;
         }
 
-        public static float SoundVolume
-        {
-            get { return soundVolume; }
-            set { soundVolume = value; }
-        }
+        public static float SoundVolume { get; set; } = 1f;
 
-        public static float MusicVolume
-        {
-            get { return musicVolume; }
-            set { musicVolume = value; }
-        }
+        public static float MusicVolume { get; set; } = 1f;
 
         /// <summary>
         /// Pitch factor, 1 is normal.

@@ -214,64 +214,21 @@ namespace Quasar.Meshes.Text
     }
 
     /// <summary>
-    /// The console display of a text mesh: prints "[text] &lt;text&gt;" when the rendered text
-    /// differs from the last text it printed (empty text prints nothing).
+    /// A mesh of text: Text and the StringBuilder are the same buffer. Its console display: when
+    /// rendered, it prints "[text] &lt;text&gt;" if the text differs from the last text it printed
+    /// (empty text prints nothing).
     /// </summary>
-    internal class TextDisplay
-    {
-        private string shown = "";
-
-        public void Show(StringBuilder text)
-        {
-            if (Same(text))
-                return;
-            shown = text.ToString();
-            if (shown.Length > 0)
-                Console.WriteLine("[text] " + shown.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' '));
-        }
-
-        private bool Same(StringBuilder text)
-        {
-            if (text.Length != shown.Length)
-                return false;
-            for (int i = 0; i < shown.Length; i++)
-            {
-                if (text[i] != shown[i])
-                    return false;
-            }
-            return true;
-        }
-    }
-
-    /// <summary>
-    /// One line of text. Text and StringBuilder are the same buffer: setting Text replaces its
-    /// contents, and what the StringBuilder holds is what is shown.
-    /// </summary>
-    public class TextMesh : Mesh
+    public abstract class TextMeshBase : Mesh
     {
         private readonly StringBuilder builder;
-        private readonly TextDisplay display = new TextDisplay();
+        private string shown = "";
 
-        public TextMesh(Font font, TextDrawProperties properties, int capacity)
-            : this(font, properties, capacity, false)
+        protected TextMeshBase(int capacity)
         {
-        }
-
-        public TextMesh(Font font, TextDrawProperties properties, int capacity, bool dynamic)
-        {
-            Font = font;
-            Properties = properties;
-            Scale = properties == null ? 1f : properties.Scale;
             builder = new StringBuilder(Math.Max(capacity, 1));
         }
 
-        public Font Font { get; private set; }
-
-        public TextDrawProperties Properties { get; private set; }
-
-        public float Scale { get; set; }
-
-        public StringBuilder StringBuilder { get { return builder; } }
+        protected StringBuilder Builder { get { return builder; } }
 
         public string Text
         {
@@ -285,19 +242,60 @@ namespace Quasar.Meshes.Text
 
         internal override void Render()
         {
-            display.Show(builder);
+            if (IsShown())
+                return;
+            shown = builder.ToString();
+            if (shown.Length > 0)
+                Console.WriteLine("[text] " + shown.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' '));
         }
+
+        private bool IsShown()
+        {
+            if (builder.Length != shown.Length)
+                return false;
+            for (int i = 0; i < shown.Length; i++)
+            {
+                if (builder[i] != shown[i])
+                    return false;
+            }
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// One line of text; what the StringBuilder holds is what is shown.
+    /// </summary>
+    public class TextMesh : TextMeshBase
+    {
+        public TextMesh(Font font, TextDrawProperties properties, int capacity)
+            : this(font, properties, capacity, false)
+        {
+        }
+
+        public TextMesh(Font font, TextDrawProperties properties, int capacity, bool dynamic)
+            : base(capacity)
+        {
+            Font = font;
+            Properties = properties;
+            Scale = properties == null ? 1f : properties.Scale;
+        }
+
+        public Font Font { get; private set; }
+
+        public TextDrawProperties Properties { get; private set; }
+
+        public float Scale { get; set; }
+
+        public StringBuilder StringBuilder { get { return Builder; } }
     }
 
     /// <summary>
     /// Word-wrapped text inside a box; shown like a TextMesh.
     /// </summary>
-    public class TextBoxMesh : Mesh
+    public class TextBoxMesh : TextMeshBase
     {
-        private readonly StringBuilder builder = new StringBuilder();
-        private readonly TextDisplay display = new TextDisplay();
-
         public TextBoxMesh(Font font, TextBoxDrawProperties properties)
+            : base(16)
         {
             Font = font;
             Properties = properties;
@@ -309,21 +307,6 @@ namespace Quasar.Meshes.Text
         public TextBoxDrawProperties Properties { get; private set; }
 
         public float LineSpacing { get; set; }
-
-        public string Text
-        {
-            get { return builder.ToString(); }
-            set
-            {
-                builder.Length = 0;
-                builder.Append(value);
-            }
-        }
-
-        internal override void Render()
-        {
-            display.Show(builder);
-        }
     }
 }
 

@@ -17,48 +17,17 @@ namespace Quasar.GameUtils.Template
     /// </summary>
     public class GameTemplate
     {
-        private static Font titleFont = new Font();
-        private static Font standardFont = new Font();
-        private static Vector3 titleColor = Vector3.One;
-        private static Vector3 dialogTitleColor = Vector3.One;
-        private static Quasar.Global.Audio interactionAudio = new SimpleAudio(null);
-        private static Quasar.Global.Audio selectorAudio = new SimpleAudio(null);
+        public static Font TitleFont { get; set; } = new Font();
 
-        public static Font TitleFont
-        {
-            get { return titleFont; }
-            set { titleFont = value; }
-        }
+        public static Font StandardFont { get; set; } = new Font();
 
-        public static Font StandardFont
-        {
-            get { return standardFont; }
-            set { standardFont = value; }
-        }
+        public static Vector3 TitleColor { get; set; } = Vector3.One;
 
-        public static Vector3 TitleColor
-        {
-            get { return titleColor; }
-            set { titleColor = value; }
-        }
+        public static Vector3 DialogTitleColor { get; set; } = Vector3.One;
 
-        public static Vector3 DialogTitleColor
-        {
-            get { return dialogTitleColor; }
-            set { dialogTitleColor = value; }
-        }
+        public static Quasar.Global.Audio InteractionAudio { get; set; } = new SimpleAudio(null);
 
-        public static Quasar.Global.Audio InteractionAudio
-        {
-            get { return interactionAudio; }
-            set { interactionAudio = value; }
-        }
-
-        public static Quasar.Global.Audio SelectorAudio
-        {
-            get { return selectorAudio; }
-            set { selectorAudio = value; }
-        }
+        public static Quasar.Global.Audio SelectorAudio { get; set; } = new SimpleAudio(null);
 
         /// <summary>
         /// The visual of a control of a layout built with this template; null draws nothing.

@@ -218,6 +218,28 @@ namespace Quasar.GameUtils.Sections
     }
 
     /// <summary>
+    /// A library screen on a layout built in code, titled by a text key: back (cancel) returns to
+    /// the given section.
+    /// </summary>
+    public class ReturningSection : GUISection
+    {
+        private readonly int returnSectionId;
+
+        public ReturningSection(int id, string titleKey, string template, int returnSectionId)
+            : base(id, new Layout("", LanguageManager.Texts[titleKey], template))
+        {
+            this.returnSectionId = returnSectionId;
+            Layout.OnCancel += Back;
+        }
+
+        private bool Back(Layout layout, PlayerIndex whoPressed)
+        {
+            BaseGame.Instance.NextGameSectionId = returnSectionId;
+            return true;
+        }
+    }
+
+    /// <summary>
     /// The credits list of a CreditsSection.
     /// </summary>
     public class CreditsList
@@ -246,23 +268,13 @@ namespace Quasar.GameUtils.Sections
     /// <summary>
     /// The credits, listed on the console when shown; back returns to the previous section.
     /// </summary>
-    public class CreditsSection : GUISection
+    public class CreditsSection : ReturningSection
     {
-        private readonly int previousSectionId;
-
         protected CreditsList credits = new CreditsList();
 
         public CreditsSection(int previousSectionId, string template)
-            : base(GameState.Credits, new Layout("", LanguageManager.Texts["CREDITS"], template))
+            : base(GameState.Credits, "CREDITS", template, previousSectionId)
         {
-            this.previousSectionId = previousSectionId;
-            Layout.OnCancel += Back;
-        }
-
-        private bool Back(Layout layout, PlayerIndex whoPressed)
-        {
-            BaseGame.Instance.NextGameSectionId = previousSectionId;
-            return true;
         }
 
         public override void InitSection()
@@ -277,7 +289,7 @@ namespace Quasar.GameUtils.Sections
     /// The high-score table of the game's score manager (the last ScoreManager created registers
     /// itself here), listed on the console when shown; back returns to Extras.
     /// </summary>
-    public class HighScoresSection : GUISection
+    public class HighScoresSection : ReturningSection
     {
         /// <summary>
         /// Section id of the game's Extras menu.
@@ -287,17 +299,10 @@ namespace Quasar.GameUtils.Sections
         public static IScoreManager ScoreManager { get; set; }
 
         public HighScoresSection()
-            : base(GameState.HighScores, new Layout("", LanguageManager.Texts["HIGH_SCORES"], TemplateManager.Templates.DefaultKey))
+            : base(GameState.HighScores, "HIGH_SCORES", TemplateManager.Templates.DefaultKey, ExtrasSectionId)
         {
             if (ScoreManager != null)
                 Layout.AddControl(ScoreManager.CreateHighscoresControl(Layout));
-            Layout.OnCancel += Back;
-        }
-
-        private bool Back(Layout layout, PlayerIndex whoPressed)
-        {
-            BaseGame.Instance.NextGameSectionId = ExtrasSectionId;
-            return true;
         }
 
         public override void InitSection()
@@ -317,21 +322,11 @@ namespace Quasar.GameUtils.Sections
     /// <summary>
     /// Nothing to show on this platform; back returns to the previous section.
     /// </summary>
-    public class OtherGamesSection : GUISection
+    public class OtherGamesSection : ReturningSection
     {
-        private readonly int previousSectionId;
-
         public OtherGamesSection(int previousSectionId)
-            : base(GameState.OtherGames, new Layout("", LanguageManager.Texts["OTHER_GAMES"], TemplateManager.Templates.DefaultKey))
+            : base(GameState.OtherGames, "OTHER_GAMES", TemplateManager.Templates.DefaultKey, previousSectionId)
         {
-            this.previousSectionId = previousSectionId;
-            Layout.OnCancel += Back;
-        }
-
-        private bool Back(Layout layout, PlayerIndex whoPressed)
-        {
-            BaseGame.Instance.NextGameSectionId = previousSectionId;
-            return true;
         }
     }
 
@@ -368,21 +363,11 @@ namespace Quasar.GameUtils.Sections
     /// Every award with its state, listed on the console when shown; back returns to the given
     /// section.
     /// </summary>
-    public class AwardsListSection : GUISection
+    public class AwardsListSection : ReturningSection
     {
-        private readonly int returnSectionId;
-
         public AwardsListSection(PlayerIndex playerIndex, int returnSectionId, string template)
-            : base(GameState.AwardsList, new Layout("", LanguageManager.Texts["AWARDS"], template))
+            : base(GameState.AwardsList, "AWARDS", template, returnSectionId)
         {
-            this.returnSectionId = returnSectionId;
-            Layout.OnCancel += Back;
-        }
-
-        private bool Back(Layout layout, PlayerIndex whoPressed)
-        {
-            BaseGame.Instance.NextGameSectionId = returnSectionId;
-            return true;
         }
 
         public override void InitSection()
