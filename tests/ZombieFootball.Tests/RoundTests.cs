@@ -136,6 +136,19 @@ namespace ZombieFootball.Tests
             }
         }
 
+        /// <summary>
+        /// The final post-process pass made with a texture alone has no stage: it keeps the health
+        /// ratio at full and its flash at none.
+        /// </summary>
+        [Fact]
+        public void FinalSceneWithoutAStageStaysAtFullHealth()
+        {
+            GameRunner.Start();
+            var scene = new ZombieFootball.Scenes.ANFinalScene(null);
+            scene.Update();
+            Assert.Equal(new[] { 1f, 0f }, scene.PostProcess.Material.FloatParameters);
+        }
+
         // Wave end condition and bonus
 
         /// <summary>

@@ -33,8 +33,8 @@ namespace ZombieFootball.Logic
 
         private static void LoadAttributes()
         {
-            // Any failure, including Add throwing on a duplicate Name, ends loading silently. The
-            // entries added before the failure stay and the rest are missing.
+            // Any failure, including Add throwing on a duplicate Name, is thrown on, so a broken
+            // enemy file stops the game at once instead of leaving enemy types missing.
             try
             {
                 var xml = Quasar.Global.Engine.ContentManager.Load<Quasar.ContentPipeline.XmlSource>("Enemies");
@@ -47,6 +47,7 @@ namespace ZombieFootball.Logic
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

@@ -181,7 +181,7 @@ namespace ZombieFootball.Logic
             inputGroup.GetInputList((int)InputCodes.SecondarySkill).SetGlyph(DefaultXboxGamepadGroup.GetInputGlyph(DefaultXboxGamepadGroup.InputCodes.B));
 
             inputGroup.CreateInputList<ButtonInputState>((int)InputCodes.Pause, owner,
-                new GamepadButtonInput(Buttons.Back));
+                new GamepadButtonInput(Buttons.Start));
             inputGroup.AddInput<ButtonInputState>((int)InputCodes.Pause,
                 new KeyboardButtonInput(Keys.Escape));
 

@@ -28,15 +28,16 @@ namespace ZombieFootball.Scenes
         }
 
         /// <summary>
-        /// stage must not be null: the constructor subscribes to stage.Player right away, so the
-        /// one-argument overload throws.
+        /// stage may be null (the one-argument overload): then the health ratio stays at full and
+        /// there is no damage flash.
         /// </summary>
         public ANFinalScene(Texture2D texture, Stage stage)
             : base(texture, ShaderManager.Shaders["ANFinal"])
         {
             this.stage = stage;
 
-            this.stage.Player.OnDamaged += OnDamaged;
+            if (this.stage != null)
+                this.stage.Player.OnDamaged += OnDamaged;
 
             // Parameter order matters: index 0 is the health ratio, starting at full (1), and
             // index 1 is the flash, starting at 0.
@@ -58,8 +59,9 @@ namespace ZombieFootball.Scenes
         {
             // Moves 6 % of the way toward the health ratio each update; the cast to float prevents
             // integer division, which would give 0 for any health below max.
-            this.PostProcess.Material.FloatParameters[0] =
-                GameMath.Damping(this.PostProcess.Material.FloatParameters[0], stage.Player.Attributes.Health / (float)stage.Player.Attributes.MaxHealth, 0.94f);
+            if (stage != null)
+                this.PostProcess.Material.FloatParameters[0] =
+                    GameMath.Damping(this.PostProcess.Material.FloatParameters[0], stage.Player.Attributes.Health / (float)stage.Player.Attributes.MaxHealth, 0.94f);
 
             // The flash set to 1 by OnDamaged keeps 94 % each update, about 0.54 after ten
             // updates.

@@ -76,7 +76,7 @@ namespace ZombieFootball.Items.Game
 
             if (trembleScale > 0.1f)
             {
-                cameraTransform.Translation += (Vector3.One - GameMath.RandomVector3() * 0.5f) * trembleScale * 0.1f;
+                cameraTransform.Translation += (GameMath.RandomVector3() - Vector3.One * 0.5f) * trembleScale * 0.1f;
             }
 
             base.DoUpdate();

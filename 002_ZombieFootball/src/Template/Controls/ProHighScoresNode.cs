@@ -51,6 +51,7 @@ namespace ZombieFootball.Template.Controls
 
             scoreList.addMesh(background);
             scoreList.addMesh(scoreBackground);
+            scoreList.addMesh(titleBackground);
 
             // Fifteen rows at 24 units apart, starting at y 185, so the last row sits at 185 - 14
             // * 24 = -151.
