@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -23,10 +22,8 @@ namespace ZombieFootball.Tests
         public void ShopFromMainMenuUnlocksWindowShoppingListedInAwardsAndKeptAfterRestart()
         {
             GameRunner.Start();
-            var console = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(console);
-            try
+            var console = GameRunner.CaptureConsole();
+            using (console)
             {
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Enter);
@@ -40,10 +37,6 @@ namespace ZombieFootball.Tests
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Enter);
                 Assert.NotNull(GameRunner.Section<AwardsListSection>());
-            }
-            finally
-            {
-                Console.SetOut(stdout);
             }
             var listed = console.ToString().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("[awards] ")).ToList();
             Assert.Equal(20, listed.Count);

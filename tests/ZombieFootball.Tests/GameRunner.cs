@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.IO.IsolatedStorage;
+using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Quasar.GameUtils.Neutral.Game;
 using Quasar.Global;
@@ -64,6 +67,34 @@ namespace ZombieFootball.Tests
         {
             for (int t = 0; t < ms; t += FrameMs)
                 Frame(keys);
+        }
+
+        /// <summary>Drops the singleton's instance, so the next Instance is made as on a new run.</summary>
+        public static void DropInstance<T>()
+        {
+            typeof(T).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>Sends the console to the writer returned until it is disposed.</summary>
+        public static StringWriter CaptureConsole()
+        {
+            return new ConsoleCapture();
+        }
+
+        class ConsoleCapture : StringWriter
+        {
+            readonly TextWriter previous = Console.Out;
+
+            public ConsoleCapture()
+            {
+                Console.SetOut(this);
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Console.SetOut(previous);
+                base.Dispose(disposing);
+            }
         }
 
         public static T Section<T>() where T : class

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Microsoft.Xna.Framework.Input;
 using Quasar.GameUtils.Sections;
 using Xunit;
@@ -13,10 +12,7 @@ namespace ZombieFootball.Tests
         public void MainMenuExtrasCreditsBackAndExitPrompt()
         {
             GameRunner.Start();
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
+            using (var output = GameRunner.CaptureConsole())
             {
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Down);
@@ -27,10 +23,6 @@ namespace ZombieFootball.Tests
                 GameRunner.Press(Keys.Enter);
                 Assert.NotNull(GameRunner.Section<Sections.CreditsSection>());
                 Assert.Equal(3, Array.FindAll(output.ToString().Split('\n'), l => l.StartsWith("[credits] ")).Length);
-            }
-            finally
-            {
-                Console.SetOut(console);
             }
 
             GameRunner.Press(Keys.Escape);

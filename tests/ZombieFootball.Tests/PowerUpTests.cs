@@ -1,7 +1,6 @@
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -30,7 +29,7 @@ namespace ZombieFootball.Tests
         /// </summary>
         static Stage StartRound(System.Action inMainMenu = null)
         {
-            ResetShop();
+            GameRunner.DropInstance<ShopManager>();
             GameRunner.Start();
             if (inMainMenu != null)
                 inMainMenu();
@@ -41,11 +40,6 @@ namespace ZombieFootball.Tests
             GameRunner.Frame();
             Assert.Equal(StageState.WaveStarting, stage.StageState);
             return stage;
-        }
-
-        static void ResetShop()
-        {
-            typeof(ShopManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         /// <summary>
@@ -59,7 +53,7 @@ namespace ZombieFootball.Tests
                 GameRunner.Game.GoToMainMenu();
                 GameRunner.Frame();
             }
-            ResetShop();
+            GameRunner.DropInstance<ShopManager>();
         }
 
         static void Upgrade(ShopManager.ShopCategory category, int levels)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -84,10 +83,7 @@ namespace ZombieFootball.Tests
         [Fact]
         public void PlayKillDieResultsRetryAndContinue()
         {
-            TextWriter stdout = Console.Out;
-            StringWriter console = new StringWriter();
-            Console.SetOut(console);
-            try
+            using (var console = GameRunner.CaptureConsole())
             {
                 GameRunner.Start();
                 GameRunner.Press(Keys.Enter);
@@ -129,10 +125,6 @@ namespace ZombieFootball.Tests
                 GameRunner.Press(Keys.Escape);
                 Assert.NotNull(GameRunner.Section<MainMenuSection>());
                 Assert.Null(GameManager.CurrentGame);
-            }
-            finally
-            {
-                Console.SetOut(stdout);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar.GameUtils.Player;
@@ -19,7 +18,7 @@ namespace ZombieFootball.Tests
         /// <summary>Drops the scores other tests recorded: the next Instance is a new manager.</summary>
         static GameScoreManager FreshScoreManager()
         {
-            typeof(GameScoreManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GameRunner.DropInstance<GameScoreManager>();
             return GameScoreManager.Instance;
         }
 
@@ -36,10 +35,8 @@ namespace ZombieFootball.Tests
             Assert.Equal(5000, scores.ScoreOrganizer.BestEntry(PlayerIndex.One, ScorePeriod.Global, false, out position).Score);
             Assert.Equal(0u, position);
 
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
+            var output = GameRunner.CaptureConsole();
+            using (output)
             {
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Down);
@@ -47,10 +44,6 @@ namespace ZombieFootball.Tests
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Enter);
-            }
-            finally
-            {
-                Console.SetOut(console);
             }
 
             Assert.NotNull(GameRunner.Section<HighScoresSection>());

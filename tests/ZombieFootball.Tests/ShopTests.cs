@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar.GameUtils.Awards;
@@ -29,7 +28,7 @@ namespace ZombieFootball.Tests
         /// <summary>Drops the singleton, so the next Instance loads shop_data.xml as on a new run.</summary>
         static ShopManager Reload()
         {
-            typeof(ShopManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GameRunner.DropInstance<ShopManager>();
             return ShopManager.Instance;
         }
 
@@ -38,10 +37,7 @@ namespace ZombieFootball.Tests
         {
             GameRunner.Start();
             LoadShop("money=\"5000\"");
-            var console = new StringWriter();
-            var stdout = Console.Out;
-            Console.SetOut(console);
-            try
+            using (var console = GameRunner.CaptureConsole())
             {
                 GameRunner.Press(Keys.Down);
                 GameRunner.Press(Keys.Enter);
@@ -61,10 +57,6 @@ namespace ZombieFootball.Tests
                 GameRunner.Press(Keys.Enter);
                 GameRunner.Press(Keys.Escape);
                 Assert.NotNull(GameRunner.Section<MainMenuSection>());
-            }
-            finally
-            {
-                Console.SetOut(stdout);
             }
 
             var saved = Reload();
