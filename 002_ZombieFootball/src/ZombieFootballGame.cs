@@ -80,7 +80,7 @@ namespace ZombieFootball
                 case 3:
                 case 6:
                 case 9:
-                case 10:
+                case ExtendedGameState.Playing:
                     //no bg
                     break;
                 default:

@@ -51,12 +51,12 @@ namespace Quasar.GameUtils.Neutral.Scores
 
         protected override bool DoDecode(string[] data)
         {
-            // Rejects records without a score field before indexing data[2], so a short record
-            // fails to decode instead of throwing.
+            // Rejects records without a score field before indexing data[ComponentNumber], so a
+            // short record fails to decode instead of throwing.
             if (data.Length <= ComponentNumber)
                 return false;
 
-            this.Score = GameMath.ParseLong(data[2]);
+            this.Score = GameMath.ParseLong(data[ComponentNumber]);
 
             return base.DoDecode(data);
         }

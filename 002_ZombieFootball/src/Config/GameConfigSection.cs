@@ -9,9 +9,9 @@ namespace ZombieFootball.Config
 		private const string NEXT_TIP = "Next_Tip";
 
 		public GameConfigSection()
-			: base("Game")
+			: base(GAME)
 		{
-			AddItem(ConfigParameter.CreateIntParameter("Next_Tip", 0));
+			AddItem(ConfigParameter.CreateIntParameter(NEXT_TIP, 0));
 		}
 
 		/// <summary>
@@ -20,13 +20,13 @@ namespace ZombieFootball.Config
 		/// </summary>
 		protected override void Gather()
 		{
-			GetItem<int>("Next_Tip").Value = ZombieFootball.Items.Game.HUD.TipItem.NextTip;
+			GetItem<int>(NEXT_TIP).Value = ZombieFootball.Items.Game.HUD.TipItem.NextTip;
 		}
 
 		public override void Apply()
 		{
 			base.Apply();
-			ZombieFootball.Items.Game.HUD.TipItem.NextTip = GetItem<int>("Next_Tip").Value;
+			ZombieFootball.Items.Game.HUD.TipItem.NextTip = GetItem<int>(NEXT_TIP).Value;
 		}
 	}
 }

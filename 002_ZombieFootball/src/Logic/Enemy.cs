@@ -57,7 +57,7 @@ namespace ZombieFootball.Logic
 
 
 		public Enemy (Stage stage)
-			:base (stage, 0.5f)
+			:base (stage, GameGlobals.EnemyRadius)
 		{
 		}
 		
@@ -161,7 +161,7 @@ namespace ZombieFootball.Logic
 				enemyAI.Update (this);
 				// A frozen enemy moves at 30% speed. Any earthquake factor multiplies with the
 				// other factors.
-				Body.LinearVelocity = movement*(Attributes.WalkSpeed*Modifier.SpeedFactor*Stage.WaveInstance.SpeedFactor* (Stage.IsEarthquakeGoingOn ? GameGlobals.PowerUp_EarthquakeSpeedFactor(ShopManager.Instance.SecondarySkillLevel) : 1.0f) * (IsFrozen ? 0.3f : 1.0f));
+				Body.LinearVelocity = movement*(Attributes.WalkSpeed*Modifier.SpeedFactor*Stage.WaveInstance.SpeedFactor* (Stage.IsEarthquakeGoingOn ? GameGlobals.PowerUp_EarthquakeSpeedFactor(ShopManager.Instance.SecondarySkillLevel) : 1.0f) * (IsFrozen ? GameGlobals.FreezeSpeedFactor : 1.0f));
 
 				// Decoy fake players take priority over the real player as targets.
 				Entity nearestEntity = Stage.GetNearestFakePlayer (this);
@@ -181,7 +181,7 @@ namespace ZombieFootball.Logic
 					long lastAttackTime = this.lastAttackTime[i];
 					// Freezing doubles the wait between shots. Fire rate factors scale the elapsed
 					// time instead, so a factor of 2 halves the wait.
-					int fireInterval = (int)(attack.FireInterval * ((IsFrozen) ? 2.0 : 1.0));
+					int fireInterval = (int)(attack.FireInterval * ((IsFrozen) ? GameGlobals.FreezeAttackIntervalFactor : 1.0));
 					if (Stage.Timer.TimeSince (lastAttackTime) * Modifier.FireRateFactor*Stage.WaveInstance.FireRateFactor >= fireInterval) {
 						if (attack.InvokeEnemies) {
 							for (int j=0; j<attack.InvokeCount; j++) {
@@ -212,7 +212,7 @@ namespace ZombieFootball.Logic
 						this.lastAttackTime[i] = Stage.Timer.TotalTime;
 					}
 				}
-			} else if (State == EnemyState.Dead && Stage.Timer.TimeSince (deathTime) >= 8000) {
+			} else if (State == EnemyState.Dead && Stage.Timer.TimeSince (deathTime) >= GameGlobals.EnemyDeathTime) {
 				Stage.RemoveEnemy (this);
 			}
 			base.Update ();
@@ -242,7 +242,7 @@ namespace ZombieFootball.Logic
 			get {
 				// The freeze lasts 5000 ms from the last Freeze call. Calling it again restarts
 				// the window.
-				return Stage.Timer.TimeSince (freezeTime) <= 5000;
+				return Stage.Timer.TimeSince (freezeTime) <= GameGlobals.FreezeDuration;
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace ZombieFootball.Logic
 			}
 
 			// There is a 50% chance of dropping an item.
-			if (GameMath.Random.NextFloat () < 0.5f) {
+			if (GameMath.Random.NextFloat () < GameGlobals.EnemyItemDropChance) {
 				Stage.DropItem (this);
 			}
 

@@ -26,7 +26,7 @@ namespace ZombieFootball.Logic
 
         EnemyAttackAttributes attack;
 
-        public EnemyBullet(Stage stage) : base(stage, 0.35f)
+        public EnemyBullet(Stage stage) : base(stage, GameGlobals.EnemyBulletRadius)
         {
             // Bullets must be allowed to leave the arena so that Update can detect the exit and
             // remove them, instead of having them clamped at the edge.

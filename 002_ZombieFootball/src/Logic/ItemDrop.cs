@@ -25,23 +25,23 @@ namespace ZombieFootball.Logic
             float totalValue = 7.55f;
             float value = GameMath.Random.NextFloat(totalValue);
 
-            if (value < 1.25f)
+            if (value < GameGlobals.RandomDropScoreWeight)
                 return DropType.Score;
 
-            value -= 1.25f;
-            if(value < 4f)
+            value -= GameGlobals.RandomDropScoreWeight;
+            if(value < GameGlobals.RandomDropMoneyWeight)
                 return DropType.Money;
 
-            value -= 4f;
-            if (value < 0.5f)
+            value -= GameGlobals.RandomDropMoneyWeight;
+            if (value < GameGlobals.RandomDropHealthWeight)
                 return DropType.Health;
 
-            value -= 0.5f;
-            if (value < 0.9f)
+            value -= GameGlobals.RandomDropHealthWeight;
+            if (value < GameGlobals.RandomDropPrimarySkillWeight)
                 return DropType.PrimarySkill;
 
-            value -= 0.9f;
-            if (value < 0.9f)
+            value -= GameGlobals.RandomDropPrimarySkillWeight;
+            if (value < GameGlobals.RandomDropSecondarySkillWeight)
                 return DropType.SecondarySkill;
 
             // Reached only if the random value lands at or above the summed weights through float
@@ -112,7 +112,7 @@ namespace ZombieFootball.Logic
         /// 0.4 is the pickup radius passed to the base entity's physics.
         /// </summary>
         public ItemDrop(Stage stage)
-            : base(stage, 0.4f)
+            : base(stage, GameGlobals.ItemDropRadius)
         {
         }
 
@@ -146,20 +146,18 @@ namespace ZombieFootball.Logic
             this.id = id;
             this.itemType = itemType;
 
-            // The numbers 7 and 6 must match the counts of the power-up enums, otherwise a value
-            // outside the enum is produced.
             if (itemType == DropType.PrimarySkill)
-                this.primarySkillType = (PrimaryPowerUpType)GameMath.Random.Next(7);
+                this.primarySkillType = (PrimaryPowerUpType)GameMath.Random.Next((int)PrimaryPowerUpType.Count);
 
             if (itemType == DropType.SecondarySkill)
-                this.secondarySkillType = (SecondaryPowerUpType)GameMath.Random.Next(6);
+                this.secondarySkillType = (SecondaryPowerUpType)GameMath.Random.Next((int)SecondaryPowerUpType.Count);
         }
 
         public override void Update()
         {
             // A drop left on the field for more than 15000 timer units, 15 seconds if the timer
             // counts milliseconds, is removed.
-            if (Stage.Timer.TimeSince(appearTime) > 15000)
+            if (Stage.Timer.TimeSince(appearTime) > GameGlobals.ItemDropLifespan)
                 Stage.RemoveDropItem(this);
 
             base.Update();

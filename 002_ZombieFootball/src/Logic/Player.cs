@@ -79,7 +79,7 @@ namespace ZombieFootball.Logic
         public long LastDamage { get { return lastDamage; } }
         private long lastEnemyBallHit = 0;
 
-        public bool IsSlowedDueToDamage { get { return Stage.Timer.TimeSince(lastEffectiveDamage) < 500; } }
+        public bool IsSlowedDueToDamage { get { return Stage.Timer.TimeSince(lastEffectiveDamage) < GameGlobals.PlayerDamageSlowTime; } }
 
         bool comboAvailable = true;
 
@@ -139,7 +139,7 @@ namespace ZombieFootball.Logic
         public InputGroup InputGroup { get { return inputGroup; } }
 
         public Player(Stage stage, PlayerIndex owner)
-            : base(stage, 0.5f)
+            : base(stage, GameGlobals.PlayerRadius)
         {
             this.owner = owner;
             inputGroup = InputManager.Instance.CreateInputGroup();
@@ -191,8 +191,8 @@ namespace ZombieFootball.Logic
 
             // Each player starts with one random power-up of each kind, drawn from values 0 to 6
             // and 0 to 5 as enum values.
-            PickUpPrimarySkill((PrimaryPowerUpType)GameMath.Random.Next(7));
-            PickUpSecondarySkill((SecondaryPowerUpType)GameMath.Random.Next(6));
+            PickUpPrimarySkill((PrimaryPowerUpType)GameMath.Random.Next((int)PrimaryPowerUpType.Count));
+            PickUpSecondarySkill((SecondaryPowerUpType)GameMath.Random.Next((int)SecondaryPowerUpType.Count));
         }
 
         protected override void InitPhysics(World world, float radius)
@@ -226,7 +226,7 @@ namespace ZombieFootball.Logic
 
                             if (IsSlowedDueToDamage)
                             {
-                                speedModificator = 0.75f;
+                                speedModificator = GameGlobals.PlayerDamageSlownessFactor;
                             }
 
                             // Damage taken without a shield slows the player to 75% for 500 ms;
@@ -251,13 +251,13 @@ namespace ZombieFootball.Logic
                             // ball hits an enemy, so each hit allows at most one follow-up throw.
                             bool hasAdvanceInCombo = comboAvailable 
                                 && !comboBroken 
-                                && currentComboCount <= attributes.MaxThrowCombo && Stage.Timer.TimeSince(lastEnemyBallHit) < 400;
+                                && currentComboCount <= attributes.MaxThrowCombo && Stage.Timer.TimeSince(lastEnemyBallHit) < GameGlobals.ThrowComboTime;
 
                             // The first throw needs no ball in flight and 500 ms since the last
                             // throw; a follow-up bypasses both if a ball hit within the last 400
                             // ms, the combo is not broken, the count is still within MaxThrowCombo
                             // and no ball has been thrown since that hit.
-                            if ((ballsSent == 0 && Stage.Timer.TimeSince(lastBallSent) >= 500) || hasAdvanceInCombo)
+                            if ((ballsSent == 0 && Stage.Timer.TimeSince(lastBallSent) >= GameGlobals.ThrowFreezeTime) || hasAdvanceInCombo)
                             {
                                 Enemy target = SelectEnemyTarget(ref movement);
 
@@ -444,7 +444,7 @@ namespace ZombieFootball.Logic
                         // 700 and 1100 ms.
                         if (chargeCount == 0)
                         {
-                            if (currentTime - chargeStartTime >= 300)
+                            if (currentTime - chargeStartTime >= GameGlobals.ChargedAttackFirstInterval)
                             {
                                 chargeCount = 1;
                                 chargeAddTime = currentTime;
@@ -457,7 +457,7 @@ namespace ZombieFootball.Logic
                         }
                         else
                         {
-                            if (currentTime - chargeAddTime >= 400)
+                            if (currentTime - chargeAddTime >= GameGlobals.ChargedAttackInterval)
                             {
                                 // The interval event fires only while the level can still rise, so
                                 // holding at the cap raises no more events.
@@ -483,7 +483,7 @@ namespace ZombieFootball.Logic
                     case ChargeState.Tired:
                         // After a launch the charge rests 750 ms. If A is still held with no
                         // movement, a new charge starts at once; otherwise it goes back to Ready.
-                        if (currentTime - lastChargeLaunchTime >= 750)
+                        if (currentTime - lastChargeLaunchTime >= GameGlobals.ChargedAttackFreezeTime)
                         {
                             // This reads the gamepad button directly, not the input group, so the
                             // keyboard Dash key does not chain charges here.
@@ -624,7 +624,7 @@ namespace ZombieFootball.Logic
 
             if (IsShieldActive)
             {
-                damage = (int)(damage * 0.25f);
+                damage = (int)(damage * GameGlobals.PowerUp_ShieldProtection);
             }
 
             damage = (int)(damage * attributes.Protection);

@@ -17,7 +17,7 @@ namespace ZombieFootball.Logic
 
         static PowerUpAI()
         {
-            powerUpAIs = new Dictionary<PowerUpEntity.EntityType, PowerUpAI>(11);
+            powerUpAIs = new Dictionary<PowerUpEntity.EntityType, PowerUpAI>((int)PowerUpEntity.EntityType.Count);
             powerUpAIs.Add(PowerUpEntity.EntityType.Missile, new MissileAI());
             powerUpAIs.Add(PowerUpEntity.EntityType.TimeBomb, new TimeBombAI());
             powerUpAIs.Add(PowerUpEntity.EntityType.ProximityMine, new ProximityMineAI());
@@ -131,7 +131,7 @@ namespace ZombieFootball.Logic.PowerUp
 
             // Velocity is set every frame from the stored direction, with a fixed speed of 2 units
             // per second.
-            entity.Body.LinearVelocity = data.direction * 2.0f;
+            entity.Body.LinearVelocity = data.direction * GameGlobals.PowerUp_FakePlayerSpeed;
 
             // Lifespan depends on the current secondary skill level, so an upgrade during play
             // changes the lifespan of decoys that already exist.

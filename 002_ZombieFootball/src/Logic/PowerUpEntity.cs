@@ -60,7 +60,7 @@ namespace ZombieFootball.Logic
         /// </summary>
         /// <param name="stage">The stage the PowerUpEntity will be placed in.</param>
         public PowerUpEntity(Stage stage)
-            : base(stage, 0.4f)
+            : base(stage, GameGlobals.PowerUpEntityRadius)
         {
             // Powerup objects may move outside the arena bounds.
             keepInsideArena = false;

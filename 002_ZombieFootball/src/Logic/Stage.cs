@@ -112,7 +112,7 @@ namespace ZombieFootball.Logic
         /// This is false in every state but Playing, so an earthquake is hidden while paused or
         /// between waves.
         /// </summary>
-        public bool IsEarthquakeGoingOn { get { return IsInPlayableState && Timer.TimeSince(earthQuakeStartTime)<5000; } }
+        public bool IsEarthquakeGoingOn { get { return IsInPlayableState && Timer.TimeSince(earthQuakeStartTime)< GameGlobals.EarthquakeDuration; } }
         /// <summary>
         /// The enemies list can still hold dead enemies until they are removed, so only living ones
         /// are counted.
@@ -478,7 +478,7 @@ namespace ZombieFootball.Logic
                         count++;
                 }
 
-                if (count >= 6)
+                if (count >= GameGlobals.MaxItemDropCount)
                     return null;
             }
 
@@ -507,18 +507,18 @@ namespace ZombieFootball.Logic
             {
                 case ItemDrop.DropType.Health:
                     if (OnAddHealth != null)
-                        OnAddHealth(this, drop, 250);
+                        OnAddHealth(this, drop, GameGlobals.ItemHealthAmount);
 
-                    player.AddHealth(250);
+                    player.AddHealth(GameGlobals.ItemHealthAmount);
                     break;
                 case ItemDrop.DropType.Money:
                     if (OnAddMoney != null)
-                        OnAddMoney(this, drop, 100);
+                        OnAddMoney(this, drop, GameGlobals.ItemMoneyAmount);
 
                     break;
                 case ItemDrop.DropType.Score:
                     if (OnAddScore != null)
-                        OnAddScore(this, drop, 5000);
+                        OnAddScore(this, drop, GameGlobals.ItemScoreAmount);
 
                     break;
                 case ItemDrop.DropType.PrimarySkill:

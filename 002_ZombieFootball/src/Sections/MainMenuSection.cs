@@ -46,7 +46,7 @@ namespace ZombieFootball.Sections
         /// </summary>
         static bool shownTrialMessage = false;
 
-        public MainMenuSection() : base(0, "MainMenu")
+        public MainMenuSection() : base(MenuSectionIds.Main, "MainMenu")
         {
             // Clears the controller bindings; each menu choice then binds the controller that
             // pressed it before moving to the next section.
@@ -109,7 +109,7 @@ namespace ZombieFootball.Sections
         void ExtrasButtonClick(Button button, Microsoft.Xna.Framework.PlayerIndex whoPressed)
         {
             InputManager.SetIndex(whoPressed);
-            ((BaseGame)Engine.Game).NextGameSectionId = 13;
+            ((BaseGame)Engine.Game).NextGameSectionId = MenuSectionIds.Extras;
         }
 
         void OnExitDialog(DialogResult result, Microsoft.Xna.Framework.PlayerIndex whoPressed)
@@ -130,7 +130,7 @@ namespace ZombieFootball.Sections
             // The setup must be set before the game starts, which is why SetSetup comes first.
             GameManager.StartGame();
 
-            ((BaseGame)Engine.Game).NextGameSectionId = 11;
+            ((BaseGame)Engine.Game).NextGameSectionId = MenuSectionIds.Loading;
 
         }
 
@@ -139,7 +139,7 @@ namespace ZombieFootball.Sections
             InputManager.SetIndex(whoPressed);
             AwardManager.Instance.UnlockAward(whoPressed, "window_shopping");
 
-            ((BaseGame)Engine.Game).NextGameSectionId = 15;
+            ((BaseGame)Engine.Game).NextGameSectionId = MenuSectionIds.Shop;
         }
 
         void CheckPurchaseButton()

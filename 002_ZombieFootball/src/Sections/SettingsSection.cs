@@ -41,7 +41,7 @@ namespace ZombieFootball.Sections
         /// The options must be filled before anything else reads CurrentOption, because each
         /// selector starts empty.
         /// </summary>
-        public SettingsSection() : base(12, "Settings")
+        public SettingsSection() : base(ExtendedGameState.Settings, "Settings")
         {
             this.FillVolumes();
             this.FillVibration();
@@ -189,7 +189,7 @@ namespace ZombieFootball.Sections
             // Applies and saves first, then requests section 13 as the next section.
             this.Apply();
 
-            (Engine.Game as BaseGame).NextGameSectionId = 13;
+            (Engine.Game as BaseGame).NextGameSectionId = MenuSectionIds.Extras;
         }
     }
 }

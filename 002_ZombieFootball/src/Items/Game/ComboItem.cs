@@ -8,6 +8,7 @@ using Quasar.Behaviors;
 using Quasar.Global;
 using Quasar.Meshes.Text;
 using ZombieFootball.Logic;
+using ZombieFootball.Logic.Mode.Arcade;
 using ZombieFootball.Template;
 
 namespace ZombieFootball.Items.Game
@@ -125,8 +126,8 @@ namespace ZombieFootball.Items.Game
                 text.StringBuilder.Length = 0;
                 text.StringBuilder.Append("x");
                 text.StringBuilder.AppendNumber(combo);
-                // Combo 1 is yellow, and the colour reaches red at MaxThrowCombo(5).
-                text.Diffuse = Vector3.Lerp(new Vector3(1, 1, 0), new Vector3(1, 0, 0), (combo - 1f) / (GameGlobals.MaxThrowCombo(5) - 1));
+                // Combo 1 is yellow, and the colour reaches red at the top ThrowCombo level.
+                text.Diffuse = Vector3.Lerp(new Vector3(1, 1, 0), new Vector3(1, 0, 0), (combo - 1f) / (GameGlobals.MaxThrowCombo(ShopManager.MAX_LEVEL) - 1));
             }
         }
 

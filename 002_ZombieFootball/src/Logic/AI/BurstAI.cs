@@ -75,9 +75,9 @@ namespace ZombieFootball.Logic.AI
 
 			// The phase is measured from this enemy's attach time. Example: 2000 ms in gives 2000
 			// % 1250 = 750, still moving; 2001 gives 751, stopped.
-			int time = (int)(enemy.Stage.Timer.TotalTime - bd.startTime) % 1250;
+			int time = (int)(enemy.Stage.Timer.TotalTime - bd.startTime) % (GameGlobals.Burst_PursueDuration + GameGlobals.Burst_PauseDuration);
 
-			if (time <= 750)
+			if (time <= GameGlobals.Burst_PursueDuration)
 			{
 				if (!bd.moving)
 				{

@@ -44,14 +44,14 @@ namespace ZombieFootball.Logic.PowerUp
 
             // Steps by 250 per tick, catching up one tick per update after a stall. That gives up
             // to 40 heals across the 10000-unit lifetime.
-            if (entity.Stage.Timer.TimeSince(rd.lastFired) >= 250)
+            if (entity.Stage.Timer.TimeSince(rd.lastFired) >= GameGlobals.PowerUp_HealthRegenShotInterval)
             {
-                rd.lastFired += 250;
+                rd.lastFired += GameGlobals.PowerUp_HealthRegenShotInterval;
 
                 entity.Stage.Player.AddHealth(GameGlobals.PowerUp_HealthRegenShotAmount(ShopManager.Instance.SecondarySkillLevel));
             }
 
-            if (entity.Stage.Timer.TimeSince(rd.startTime) >= 10000)
+            if (entity.Stage.Timer.TimeSince(rd.startTime) >= GameGlobals.PowerUp_HealthRegenLifespan)
             {
                 entity.Stage.RemovePowerUpEntity(entity);
             }

@@ -62,12 +62,12 @@ namespace ZombieFootball.Logic.PowerUp
         {
             MolotovData data = entityData[entity.Id];
 
-            if (entity.Stage.Timer.TimeSince(data.lastDamaged) >= 250)
+            if (entity.Stage.Timer.TimeSince(data.lastDamaged) >= GameGlobals.PowerUp_MolotovDamageInterval)
             {
                 // Fixed 250 ms steps from the placement time keep ticks on a regular grid; with a
                 // 1000 ms duration, about four ticks land before removal.
-                data.lastDamaged += 250;
-                List<Entity> near = entity.Stage.EntityHash.GetNearEntities(entity, 3.5f);
+                data.lastDamaged += GameGlobals.PowerUp_MolotovDamageInterval;
+                List<Entity> near = entity.Stage.EntityHash.GetNearEntities(entity, GameGlobals.PowerUp_MolotovRadius);
                 foreach (Enemy enemy in near)
                 {
                     enemy.Damage(GameGlobals.PowerUp_MolotovDamage(ShopManager.Instance.PrimarySkillLevel));

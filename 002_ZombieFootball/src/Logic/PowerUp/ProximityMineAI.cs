@@ -58,7 +58,7 @@ namespace ZombieFootball.Logic.PowerUp
             MineData data = entityData[entity.Id];
 
             // The strict greater-than means that at exactly 1500 ms the mine is still unarmed.
-            if (entity.Stage.Timer.TimeSince(data.startTime) > 1500)
+            if (entity.Stage.Timer.TimeSince(data.startTime) > GameGlobals.PowerUp_ProximityMineDelay)
             {
                 List<Entity> near = entity.Stage.EntityHash.GetNearEntities(entity, GameGlobals.PowerUp_ProximityMineActivationRadius(ShopManager.Instance.PrimarySkillLevel));
                 int counter = 0;

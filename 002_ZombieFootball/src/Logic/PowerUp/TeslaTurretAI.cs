@@ -62,13 +62,13 @@ namespace ZombieFootball.Logic.PowerUp
         {
             TurretData data = entityData[entity.Id];
 
-            if (entity.Stage.Timer.TimeSince(data.lastFired) >= 250)
+            if (entity.Stage.Timer.TimeSince(data.lastFired) >= GameGlobals.PowerUp_TeslaTurretShotInterval)
             {
                 // Advancing by a fixed step instead of setting it to the current time keeps the
                 // rate at one hit per 250 ms even when frames are late; after a long frame, hits
                 // catch up one per frame.
-                data.lastFired += 250;
-                List<Entity> near = entity.Stage.EntityHash.GetNearEntities(entity, 2f);
+                data.lastFired += GameGlobals.PowerUp_TeslaTurretShotInterval;
+                List<Entity> near = entity.Stage.EntityHash.GetNearEntities(entity, GameGlobals.PowerUp_TeslaTurretRange);
                 foreach (Enemy enemy in near)
                 {
                     enemy.Damage(GameGlobals.PowerUp_TeslaTurretDamage(ShopManager.Instance.PrimarySkillLevel));
@@ -76,7 +76,7 @@ namespace ZombieFootball.Logic.PowerUp
             }
 
             // Removal is requested at the end, after this frame's damage has already been applied.
-            if (entity.Stage.Timer.TimeSince(data.startTime) >= 7500)
+            if (entity.Stage.Timer.TimeSince(data.startTime) >= GameGlobals.PowerUp_TeslaTurretDuration)
             {
                 entity.Stage.RemovePowerUpEntity(entity);
             }

@@ -41,9 +41,9 @@ namespace ZombieFootball.Logic.PowerUp
             // lastFired steps by exactly 250 instead of jumping to now, which keeps a steady
             // cadence. After a stall it fires one catch-up shot per update until it is back in
             // step.
-            if (entity.Stage.Timer.TimeSince(td.lastFired) >= 250)
+            if (entity.Stage.Timer.TimeSince(td.lastFired) >= GameGlobals.PowerUp_TurretShotInterval)
             {
-                td.lastFired += 250;
+                td.lastFired += GameGlobals.PowerUp_TurretShotInterval;
 
                 entity.Stage.PerformTurretShot(entity.Position);
             }

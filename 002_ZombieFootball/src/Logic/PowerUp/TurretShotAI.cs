@@ -111,10 +111,10 @@ namespace ZombieFootball.Logic.PowerUp
             // Throws for an entity that was never attached. Velocity is set every update, so
             // contacts cannot change the shot's course or speed.
             ShotData sd = entityData[entity.Id];
-            entity.Body.LinearVelocity = sd.direction * 10;
+            entity.Body.LinearVelocity = sd.direction * GameGlobals.PowerUp_TurretShotSpeed;
 
             // Shots that hit nothing expire after 7500 time units.
-            if (entity.Stage.Timer.TimeSince(sd.startTime) > 7500)
+            if (entity.Stage.Timer.TimeSince(sd.startTime) > GameGlobals.PowerUp_TurretShotLifespan)
             {
                 entity.Stage.RemovePowerUpEntity(entity);
             }

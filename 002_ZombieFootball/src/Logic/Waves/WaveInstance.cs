@@ -105,12 +105,12 @@ namespace ZombieFootball.Logic.Waves
 						Vector2 stagePos = Vector2.Zero;
 						// Up to five tries for a point at least 2.5 units from the player. If all
 						// five fail, the last candidate is used anyway.
-						for (int k = 0; k < 5; k++)
+						for (int k = 0; k < GameGlobals.EnemySpawnDistanceTryCount; k++)
 						{
 							stagePos = stage.RelativeToStagePosition(spawn.GetPosition());
 
 							// dont spawn right at you..
-							if (Vector2.Distance(stagePos, stage.Player.Position) >= 2.5f)
+							if (Vector2.Distance(stagePos, stage.Player.Position) >= GameGlobals.EnemySpawnMinDistanceToPlayer)
 								break;
 						}
 

@@ -155,7 +155,7 @@ namespace ZombieFootball.Template.Controls
             if (InputManager.MenuInteract(ref pI))
             {
                 // At level 5 the press is ignored with no message.
-                if (CurrentItem.Level != 5)
+                if (CurrentItem.Level != ShopManager.MAX_LEVEL)
                 {
                     if (ShopManager.Instance.Upgrade(CurrentItem.Category, pI))
                     {

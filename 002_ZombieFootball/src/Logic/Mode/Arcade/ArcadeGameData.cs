@@ -207,8 +207,8 @@ namespace ZombieFootball.Logic.Mode.Arcade
 			// Lose 300 points per whole second over the wave length, floored at 0. Example: 20500
 			// ms over gives 15000 - 20*300 = 9000. Finishing early makes overTime negative, which
 			// adds to the 15000.
-			int timeScore = Math.Max(0, 15000 - overTime / 1000 * 300);
-			int waveEndScore = 10000;
+			int timeScore = Math.Max(0, GameGlobals.WaveMaxTimeScore - overTime / 1000 * GameGlobals.WaveTimeScoreLostPerSecond);
+			int waveEndScore = GameGlobals.WaveEndScore;
 			float scoreFactor = Stage.WaveInstance.ScoreFactor;
 			// Truncates after scaling. Example: (9000 + 10000) * 1.5 = 28500.
 			int totalScore = (int)((float)(timeScore + waveEndScore) * scoreFactor);
@@ -266,8 +266,8 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		public override void FinishStage()
 		{
 			base.Stage.FinishStage();
-			// Scores and shop saving only run for game mode 0.
-			if ((int)((BaseGameSetup<GameMode>)persistentData.Setup).GameMode == 0)
+			// Scores and shop saving only run for the ArcadeSolo game mode.
+			if (((BaseGameSetup<GameMode>)persistentData.Setup).GameMode == GameMode.ArcadeSolo)
 			{
 				if (scores.Score > 0)
 				{

@@ -33,8 +33,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		}
 
 		/// <summary>
-		/// Levels run 0..MAX_LEVEL. Upgrade and UpgradePrice use a literal 5 for this, so changing
-		/// the constant alone changes nothing.
+		/// Levels run 0..MAX_LEVEL.
 		/// </summary>
 		public const int MAX_LEVEL = 5;
 
@@ -73,7 +72,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[0];
+				return levels[(int)ShopCategory.Protection];
 			}
 		}
 
@@ -89,7 +88,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[1];
+				return levels[(int)ShopCategory.ThrowCombo];
 			}
 		}
 
@@ -105,7 +104,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[2];
+				return levels[(int)ShopCategory.Dash];
 			}
 		}
 
@@ -145,7 +144,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[3];
+				return levels[(int)ShopCategory.Health];
 			}
 		}
 
@@ -161,7 +160,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[4];
+				return levels[(int)ShopCategory.Charge];
 			}
 		}
 
@@ -185,7 +184,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[5];
+				return levels[(int)ShopCategory.PrimarySkill];
 			}
 		}
 
@@ -193,7 +192,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			get
 			{
-				return levels[6];
+				return levels[(int)ShopCategory.SecondarySkill];
 			}
 		}
 
@@ -216,15 +215,14 @@ namespace ZombieFootball.Logic.Mode.Arcade
 				AwardManager.Instance.UnlockAward(playerIndex, "first_timer");
 				money -= price;
 				levels[(int)category]++;
-				if (levels[(int)category] == 5)
+				if (levels[(int)category] == MAX_LEVEL)
 				{
 					AwardManager.Instance.UnlockAward(playerIndex, "specialized");
 				}
 				bool allMaxed = true;
-				// Loop bound 7 must match ShopCategory.Count.
-				for (int i = 0; i < 7; i++)
+				for (int i = 0; i < (int)ShopCategory.Count; i++)
 				{
-					if (levels[i] != 5)
+					if (levels[i] != MAX_LEVEL)
 					{
 						allMaxed = false;
 					}
@@ -243,7 +241,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		public int UpgradePrice(ShopCategory category)
 		{
 			int level = levels[(int)category];
-			if (level >= 5)
+			if (level >= MAX_LEVEL)
 			{
 				return -1;
 			}
@@ -276,19 +274,19 @@ namespace ZombieFootball.Logic.Mode.Arcade
 
 		private ShopManager()
 		{
-			levels = new int[7];
+			levels = new int[(int)ShopCategory.Count];
 		}
 
 		public void Save()
 		{
 			// Save is posted asynchronously; saveData reads the fields when it runs, not when Save
 			// is called.
-			StorageManager.Instance.Post(new StorageManager.GlobalIOOperation(saveData), null, (StorageManager.IOType)1, (StorageManager.IOPriority)1);
+			StorageManager.Instance.Post(new StorageManager.GlobalIOOperation(saveData), null, StorageManager.IOType.Save, StorageManager.IOPriority.Normal);
 		}
 
 		private void Load()
 		{
-			StorageManager.Instance.Exec(new StorageManager.GlobalIOOperation(loadData), null, (StorageManager.IOType)0);
+			StorageManager.Instance.Exec(new StorageManager.GlobalIOOperation(loadData), null, StorageManager.IOType.Load);
 		}
 
 		private void loadData(IsolatedStorageFile container, object data)
@@ -309,13 +307,13 @@ namespace ZombieFootball.Logic.Mode.Arcade
 				{
 					XDocument document = XDocument.Load(stream);
 					money = XDocHelper.ParseIntAttribute(document.Root, "money");
-					levels[0] = XDocHelper.ParseIntAttribute(document.Root, "protectionLevel");
-					levels[1] = XDocHelper.ParseIntAttribute(document.Root, "throwComboLevel");
-					levels[2] = XDocHelper.ParseIntAttribute(document.Root, "dashLevel");
-					levels[3] = XDocHelper.ParseIntAttribute(document.Root, "healthLevel");
-					levels[5] = XDocHelper.ParseIntAttribute(document.Root, "primarySkillLevel");
-					levels[6] = XDocHelper.ParseIntAttribute(document.Root, "secondarySkillLevel");
-					levels[4] = XDocHelper.ParseIntAttribute(document.Root, "chargeLevel");
+					levels[(int)ShopCategory.Protection] = XDocHelper.ParseIntAttribute(document.Root, "protectionLevel");
+					levels[(int)ShopCategory.ThrowCombo] = XDocHelper.ParseIntAttribute(document.Root, "throwComboLevel");
+					levels[(int)ShopCategory.Dash] = XDocHelper.ParseIntAttribute(document.Root, "dashLevel");
+					levels[(int)ShopCategory.Health] = XDocHelper.ParseIntAttribute(document.Root, "healthLevel");
+					levels[(int)ShopCategory.PrimarySkill] = XDocHelper.ParseIntAttribute(document.Root, "primarySkillLevel");
+					levels[(int)ShopCategory.SecondarySkill] = XDocHelper.ParseIntAttribute(document.Root, "secondarySkillLevel");
+					levels[(int)ShopCategory.Charge] = XDocHelper.ParseIntAttribute(document.Root, "chargeLevel");
 				}
 			}
 			catch (Exception)
