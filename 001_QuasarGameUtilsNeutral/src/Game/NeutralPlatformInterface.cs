@@ -32,7 +32,7 @@ namespace Quasar.GameUtils.Neutral.Game
         bool isTrial;
         string purchaseURL;
 
-        public override void ShowSignIn(int PaneCount, bool onlineOnly)
+        public override void ShowSignIn(int paneCount, bool onlineOnly)
         {
         }
 

@@ -116,14 +116,14 @@ namespace ZombieFootball.Logic
 
 			// Clear before refilling, because the list index must match attributes.Attacks for
 			// this enemy and not the previous one.
-			lastAttackTime.Clear ();
+			lastAttackTimes.Clear ();
 			for (int i=0 ;i<attributes.Attacks .Count ;i++ ) {
-				lastAttackTime.Add (Stage.Timer.TotalTime - attributes.Attacks[i].FireInterval/2);
+				lastAttackTimes.Add (Stage.Timer.TotalTime - attributes.Attacks[i].FireInterval/2);
 			}
 		}
 
 		private EnemyAI enemyAI;
-		private List<long> lastAttackTime = new List<long> (4);
+		private List<long> lastAttackTimes = new List<long> (4);
 		/// <summary>
 		/// A start of -5000 keeps IsFrozen false at TotalTime 0 or later, because TimeSince then
 		/// exceeds 5000.
@@ -178,7 +178,7 @@ namespace ZombieFootball.Logic
 					if (targetDistance > attack.Range) {
 						continue;
 					}
-					long lastAttackTime = this.lastAttackTime[i];
+					long lastAttackTime = lastAttackTimes[i];
 					// Freezing doubles the wait between shots. Fire rate factors scale the elapsed
 					// time instead, so a factor of 2 halves the wait.
 					int fireInterval = (int)(attack.FireInterval * ((IsFrozen) ? GameGlobals.FreezeAttackIntervalFactor : 1.0));
@@ -209,7 +209,7 @@ namespace ZombieFootball.Logic
 						if (OnAttack != null) {
 							OnAttack (this, attack);
 						}
-						this.lastAttackTime[i] = Stage.Timer.TotalTime;
+						lastAttackTimes[i] = Stage.Timer.TotalTime;
 					}
 				}
 			} else if (State == EnemyState.Dead && Stage.Timer.TimeSince (deathTime) >= GameGlobals.EnemyDeathTime) {

@@ -110,11 +110,11 @@ namespace ZombieFootball.Logic
 
 			// Only child elements named Invoke count. Weights are summed into totalWeight, so they
 			// are relative and need not add up to 1.
-			foreach (XElement xe2 in xe.Elements("Invoke"))
+			foreach (XElement invokeElement in xe.Elements("Invoke"))
 			{
-				float w = XDocHelper.ParseFloatAttribute(xe2, "weight");
+				float w = XDocHelper.ParseFloatAttribute(invokeElement, "weight");
 				eaa.enemySpawns.Add(
-					new KeyValuePair<float, string>(w, XDocHelper.GetAttribute(xe2, "enemy")));
+					new KeyValuePair<float, string>(w, XDocHelper.GetAttribute(invokeElement, "enemy")));
 				eaa.totalWeight += w;
 			}
 

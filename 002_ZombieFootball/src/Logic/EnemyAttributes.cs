@@ -85,13 +85,13 @@ namespace ZombieFootball.Logic
 
 			// The Attacks element is optional. Every child element is parsed as an attack,
 			// whatever its name.
-			XElement attr = xe.Element( "Attacks" );
+			XElement attacksElement = xe.Element( "Attacks" );
 
-			if( attr != null )
+			if( attacksElement != null )
 			{
-				foreach( XElement xe2 in attr.Elements() )
+				foreach( XElement attackElement in attacksElement.Elements() )
 				{
-					EnemyAttackAttributes eaa = EnemyAttackAttributes.Parse( xe2 );
+					EnemyAttackAttributes eaa = EnemyAttackAttributes.Parse( attackElement );
 					ea.attacks.Add( eaa );
 				}
 			}

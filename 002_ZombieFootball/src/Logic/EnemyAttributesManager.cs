@@ -23,12 +23,12 @@ namespace ZombieFootball.Logic
             get { return attributes; }
         }
 
-        public static EnemyAttributes GetAttributes(string id)
+        public static EnemyAttributes GetAttributes(string name)
         {
-            EnemyAttributes a = null;
-            // Returns null for an unknown id.
-            attributes.TryGetValue(id, out a);
-            return a;
+            EnemyAttributes enemyAttributes = null;
+            // Returns null for an unknown name.
+            attributes.TryGetValue(name, out enemyAttributes);
+            return enemyAttributes;
         }
 
         private static void LoadAttributes()
@@ -41,8 +41,8 @@ namespace ZombieFootball.Logic
                 var doc = XDocument.Parse(xml.XmlCode);
                 foreach (var el in doc.Root.Elements())
                 {
-                    var att = EnemyAttributes.Parse(el);
-                    attributes.Add(att.Name, att);
+                    var enemyAttributes = EnemyAttributes.Parse(el);
+                    attributes.Add(enemyAttributes.Name, enemyAttributes);
                 }
             }
             catch (Exception)

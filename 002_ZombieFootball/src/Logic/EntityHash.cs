@@ -79,7 +79,7 @@ namespace ZombieFootball.Logic
         public List<Entity> GetNearEntities(Entity e, float radius, bool sort)
         {
             entitiesList.Clear();
-            float d2 = radius * radius;
+            float radiusSquared = radius * radius;
             // Cell range covering the query square. For example, x = 200 with radius 50 covers 150
             // to 250, which is columns 1 and 2.
             int col1 = (int)((e.Position.X - radius) * CellSizeInv);
@@ -98,7 +98,7 @@ namespace ZombieFootball.Logic
                         {
                             // The square of cells is only a coarse filter; this exact distance
                             // check keeps the circle.
-                            if (enemy != e && Vector2.DistanceSquared(enemy.Position, e.Position) <= d2)
+                            if (enemy != e && Vector2.DistanceSquared(enemy.Position, e.Position) <= radiusSquared)
                             {
                                 entitiesList.Add(enemy);
                             }
@@ -126,7 +126,7 @@ namespace ZombieFootball.Logic
             int row1 = (int)((e.Position.Y - radius) * CellSizeInv);
             int row2 = (int)((e.Position.Y + radius) * CellSizeInv);
             Entity nearest = null;
-            float minDistance = radius * radius;
+            float minDistanceSquared = radius * radius;
             for (int col = col1; col <= col2; col++)
             {
                 for (int row = row1; row <= row2; row++)
@@ -139,10 +139,10 @@ namespace ZombieFootball.Logic
                         {
                             if (enemy != e)
                             {
-                                float d = Vector2.DistanceSquared(enemy.Position, e.Position);
-                                if (d <= minDistance)
+                                float distanceSquared = Vector2.DistanceSquared(enemy.Position, e.Position);
+                                if (distanceSquared <= minDistanceSquared)
                                 {
-                                    minDistance = d;
+                                    minDistanceSquared = distanceSquared;
                                     nearest = enemy;
                                 }
                             }

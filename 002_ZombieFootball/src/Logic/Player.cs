@@ -222,16 +222,16 @@ namespace ZombieFootball.Logic
                     {
                         case DashState.Ready:
                         case DashState.Tired:
-                            float speedModificator = 1.0f;
+                            float speedFactor = 1.0f;
 
                             if (IsSlowedDueToDamage)
                             {
-                                speedModificator = GameGlobals.PlayerDamageSlownessFactor;
+                                speedFactor = GameGlobals.PlayerDamageSlownessFactor;
                             }
 
                             // Damage taken without a shield slows the player to 75% for 500 ms;
                             // after a dash the tired speed is used instead of the normal one.
-                            Body.LinearVelocity = movement * (dashState == DashState.Ready ? speedModificator * attributes.Speed : speedModificator*attributes.DashTiredSpeed);
+                            Body.LinearVelocity = movement * (dashState == DashState.Ready ? speedFactor * attributes.Speed : speedFactor*attributes.DashTiredSpeed);
                             // Orientation keeps its last value on an axis the stick does not move,
                             // so it holds the facing when the player stops.
                             orientation.X = movement.X != 0 ? movement.X : orientation.X;

@@ -45,8 +45,8 @@ namespace ZombieFootball.Logic
         {
             get { return released; }
         }
-        public delegate void BallHandler(PlayerBall bullet);
-        public delegate void BallHitHandler(PlayerBall bullet, Entity target);
+        public delegate void BallHandler(PlayerBall ball);
+        public delegate void BallHitHandler(PlayerBall ball, Entity target);
 
         int id;
         bool released = false;
@@ -251,7 +251,7 @@ namespace ZombieFootball.Logic
             {
                 // Distance to move this frame: speed times elapsed seconds, e.g. 600 units/s over
                 // 0.016 s gives 9.6 units.
-                float fps = elapsedTime * GameGlobals.PlayerBallSpeed(comboCount);
+                float step = elapsedTime * GameGlobals.PlayerBallSpeed(comboCount);
 
                 Vector2 targetPos = ((target != null) ? target.Position : targetPosition);
 
@@ -260,7 +260,7 @@ namespace ZombieFootball.Logic
 
                 // Snapping when the step would reach or pass the target avoids overshooting and
                 // jittering around it.
-                if (remainingDistance <= fps)
+                if (remainingDistance <= step)
                 {
                     // Reached target
                     remainingDistance = 0f;
@@ -278,21 +278,21 @@ namespace ZombieFootball.Logic
                 else
                 {
                     // Hasnt reached target
-                    this.position += GameMath.VectorSetLength(diff, fps);
+                    this.position += GameMath.VectorSetLength(diff, step);
 
-                    distanceTravelled += fps;
-                    remainingDistance -= fps;
+                    distanceTravelled += step;
+                    remainingDistance -= step;
                 }
             }
             else
             {
-                float fps = elapsedTime * GameGlobals.PlayerBallReturnSpeed(comboCount);
+                float step = elapsedTime * GameGlobals.PlayerBallReturnSpeed(comboCount);
                 Vector2 targetPos = Stage.Player.Position;
 
                 Vector2 diff = (targetPos - position);
                 remainingDistance = diff.Length();
 
-                if (remainingDistance <= fps)
+                if (remainingDistance <= step)
                 {
                     // Reached target
                     remainingDistance = 0f;
@@ -307,9 +307,9 @@ namespace ZombieFootball.Logic
                 else
                 {
                     // Hasnt reached target
-                    this.position += GameMath.VectorSetLength(diff, fps);
-                    distanceTravelled += fps;
-                    remainingDistance -= fps;
+                    this.position += GameMath.VectorSetLength(diff, step);
+                    distanceTravelled += step;
+                    remainingDistance -= step;
                 }
             }
             return false;

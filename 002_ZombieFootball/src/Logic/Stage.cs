@@ -60,7 +60,7 @@ namespace ZombieFootball.Logic
         /// This starts one full 5000 window before time zero, so IsEarthquakeGoingOn is false until
         /// PerformEarthquake sets a real start.
         /// </summary>
-        private long earthQuakeStartTime = -5000;
+        private long earthquakeStartTime = -5000;
        
         public event PlayerHandler OnPlayerDeath;
         public event EnemyHandler OnEnemyDeath;
@@ -112,7 +112,7 @@ namespace ZombieFootball.Logic
         /// This is false in every state but Playing, so an earthquake is hidden while paused or
         /// between waves.
         /// </summary>
-        public bool IsEarthquakeGoingOn { get { return IsInPlayableState && Timer.TimeSince(earthQuakeStartTime)< GameGlobals.EarthquakeDuration; } }
+        public bool IsEarthquakeGoingOn { get { return IsInPlayableState && Timer.TimeSince(earthquakeStartTime)< GameGlobals.EarthquakeDuration; } }
         /// <summary>
         /// The enemies list can still hold dead enemies until they are removed, so only living ones
         /// are counted.
@@ -131,7 +131,7 @@ namespace ZombieFootball.Logic
 
         private EntityHash entityHash;
 
-        private MissileInitData missileInitdata = new MissileInitData();
+        private MissileInitData missileInitData = new MissileInitData();
 
         public Stage()
         {
@@ -564,78 +564,78 @@ namespace ZombieFootball.Logic
 
             for (int i = 0; i < count; i++)
 			{
-                PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-                missileInitdata.missileId = i;
-                mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.Missile, missileInitdata);
+                PowerUpEntity missile = this.powerUpEntitiesPool.Fetch();
+                missileInitData.missileId = i;
+                missile.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.Missile, missileInitData);
 
-                AddPowerUpEntity(mis);
+                AddPowerUpEntity(missile);
             }
         }
 
         public void PerformDropMolotov()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.Molotov, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.Molotov, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         public void PerformDropProximityMine()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.ProximityMine, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.ProximityMine, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
 
         }
 
         public void PerformDropTimeBomb()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.TimeBomb, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.TimeBomb, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
 
         }
 
         public void PerformDropTurret()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.Turret, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.Turret, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         public void PerformTurretShot(Vector2 position)
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(position, nextPowerUpEntityId++, PowerUpEntity.EntityType.TurretShot, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(position, nextPowerUpEntityId++, PowerUpEntity.EntityType.TurretShot, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         public void PerformDropTeslaTurret()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.TeslaTurret, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.TeslaTurret, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         public void PerformDropFakePlayer()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.FakePlayer, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.FakePlayer, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         public void PerformDropFakeBomb()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.FakeBomb, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.FakeBomb, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         /// <summary>
@@ -644,25 +644,25 @@ namespace ZombieFootball.Logic
         /// </summary>
         public void PerformEarthquake()
         {
-            earthQuakeStartTime = Timer.TotalTime;
+            earthquakeStartTime = Timer.TotalTime;
             if (OnEarthquake != null)
                 OnEarthquake(this);
         }
 
         public void PerformHealthRegen()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.HealthRegen, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.HealthRegen, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         public void PerformIceShield()
         {
-            PowerUpEntity mis = this.powerUpEntitiesPool.Fetch();
-            mis.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.IceShield, null);
+            PowerUpEntity powerUp = this.powerUpEntitiesPool.Fetch();
+            powerUp.Init(this.Player.Position, nextPowerUpEntityId++, PowerUpEntity.EntityType.IceShield, null);
 
-            AddPowerUpEntity(mis);
+            AddPowerUpEntity(powerUp);
         }
 
         /// <summary>

@@ -476,13 +476,13 @@ namespace ZombieFootball.Scenes
             }
         }
 
-        void OnBallRemoved(Stage s, PlayerBall bullet)
+        void OnBallRemoved(Stage s, PlayerBall ball)
         {
             PlayerBallItem node;
 
-            if (this.ballNodes.TryGetValue(bullet.Id, out node))
+            if (this.ballNodes.TryGetValue(ball.Id, out node))
             {
-                this.ballNodes.Remove(bullet.Id);
+                this.ballNodes.Remove(ball.Id);
                 this.balls.removeChild(node);
                 // The ball node is detached and cleared before returning to the pool, so a later
                 // Fetch gets no stale ball.
@@ -491,14 +491,14 @@ namespace ZombieFootball.Scenes
             }
         }
 
-        void OnBallSpawn(Stage s, PlayerBall bullet)
+        void OnBallSpawn(Stage s, PlayerBall ball)
         {
             // Fetch takes a pooled node or builds one through ICreator.Create, which needs stage
             // to be set.
-            var bulletNode = this.ballsPool.Fetch();
-            bulletNode.SetBall(bullet);
-            this.balls.addChild(bulletNode);
-            this.ballNodes.Add(bullet.Id, bulletNode);
+            var ballNode = this.ballsPool.Fetch();
+            ballNode.SetBall(ball);
+            this.balls.addChild(ballNode);
+            this.ballNodes.Add(ball.Id, ballNode);
         }
 
         void OnBulletRemoved(Stage s, EnemyBullet bullet)
@@ -593,12 +593,12 @@ namespace ZombieFootball.Scenes
                     // Chooses the randIndex-th living enemy in list order, which gives each living
                     // enemy the same chance.
                     int randIndex = GameMath.Random.Next(aliveCount);
-                    int it = 0;
+                    int aliveIndex = 0;
                     foreach (var enemy in stage.Enemies)
                     {
                         if (enemy.IsAlive)
                         {
-                            if (it == randIndex)
+                            if (aliveIndex == randIndex)
                             {
                                 if (enemy.Attributes.HasGrowlSound)
                                 {
@@ -612,7 +612,7 @@ namespace ZombieFootball.Scenes
                                 break;
                             }
                             else
-                                it++;
+                                aliveIndex++;
                         }
                     }
                 }

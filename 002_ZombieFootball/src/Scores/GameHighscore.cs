@@ -15,8 +15,8 @@ namespace ZombieFootball.Scores
 		{
 		}
 
-		public GameHighscore(string gamertag, DateTime when, long score, bool IsLocal)
-			: base(gamertag, score, when, IsLocal)
+		public GameHighscore(string gamertag, DateTime when, long score, bool isLocal)
+			: base(gamertag, score, when, isLocal)
 		{
 			
 		}
@@ -28,9 +28,9 @@ namespace ZombieFootball.Scores
 
 		protected override bool DoDecode(string[] data)
 		{
-			bool toRet = base.DoDecode(data);
+			bool baseDecoded = base.DoDecode(data);
 
-			if (toRet)
+			if (baseDecoded)
 			{
 				// Decoding succeeds only when the base decode succeeds and at least two fields are
 				// present.
@@ -45,21 +45,21 @@ namespace ZombieFootball.Scores
 		}
 
 		
-		public int CompareTo(GameHighscore ghs)
+		public int CompareTo(GameHighscore other)
 		{
 			// A null other compares as -1, so this score orders before it.
-			if (ghs == null)
+			if (other == null)
 				return -1;
 
-			return base.CompareTo(ghs);
+			return base.CompareTo(other);
 		}
 
-		public bool Equals(GameHighscore whs)
+		public bool Equals(GameHighscore other)
 		{
-			if (whs == null)
+			if (other == null)
 				return false;
 
-			return base.Equals(whs);
+			return base.Equals(other);
 		}
 	}
 }

@@ -160,12 +160,12 @@ namespace ZombieFootball.Sections
 			Selector resolutionsel = Layout.GetControl(ResolutionSelector) as Selector;
 
 			int resOption = resolutionsel.CurrentOption;
-			int displayMode = 0;
+			int modeIndex = 0;
 			foreach (DisplayMode mode in GraphicsAdapter.DefaultAdapter.SupportedDisplayModes[SurfaceFormat.Color])
 			{
 				// Example: resOption 2 picks the third enumerated mode. If the index is past the
 				// last mode, the resolution stays as configured.
-				if (displayMode == resOption)
+				if (modeIndex == resOption)
 				{
 					if (GameConfig.Graphics.ScreenWidth == mode.Width && GameConfig.Graphics.ScreenHeight == mode.Height)
 					{
@@ -179,7 +179,7 @@ namespace ZombieFootball.Sections
 					break;
 				}
 
-				displayMode++;
+				modeIndex++;
 			}
 
 			// set the correct fullscreen value

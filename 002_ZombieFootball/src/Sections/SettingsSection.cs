@@ -59,7 +59,7 @@ namespace ZombieFootball.Sections
         /// Apply runs before switching sections, so the vibration choice is saved before the
         /// graphics screen opens.
         /// </summary>
-        void graphicsButton_OnInteraction(Button arg1, PlayerIndex arg2)
+        void graphicsButton_OnInteraction(Button button, PlayerIndex whoPressed)
         {
             this.Apply();
 

@@ -17,7 +17,7 @@ namespace ZombieFootball.Template
     public class MenuButtonItem : GroupControlElement
     {
         protected TextMesh text;
-        protected Sized2DRectangleMesh bRectangle;
+        protected Sized2DRectangleMesh backgroundRectangle;
         private RenderItem textItem;
         private Button button;
         /// <summary>
@@ -40,9 +40,9 @@ namespace ZombieFootball.Template
             textItem = new RenderItem();
             this.addChild(textItem);
 
-            bRectangle = new Sized2DRectangleMesh(new Vector2(340, 85), TextureManager.Textures["GUI/ButtonBG"]);
-            bRectangle.Offset = new Vector2(-150, 0);
-            textItem.addMesh(bRectangle);
+            backgroundRectangle = new Sized2DRectangleMesh(new Vector2(340, 85), TextureManager.Textures["GUI/ButtonBG"]);
+            backgroundRectangle.Offset = new Vector2(-150, 0);
+            textItem.addMesh(backgroundRectangle);
             textItem.addMesh(text);
 
             this.button = button;

@@ -25,12 +25,12 @@ namespace ZombieFootball.Items.Game
         public ComboItem(Stage stage)
         {
             // A single billboard behaviour instance is shared by every entry.
-            SphericalBillboardBehavior bb = new SphericalBillboardBehavior();
+            SphericalBillboardBehavior billboard = new SphericalBillboardBehavior();
 
             for (int i = 0; i < Entries; i++)
             {
                 ComboEntry entry = new ComboEntry();
-                entry.addBehavior(bb);
+                entry.addBehavior(billboard);
                 entries.Add(entry);
                 this.addChild(entry);
             }

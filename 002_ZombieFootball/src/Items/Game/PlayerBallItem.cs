@@ -19,7 +19,7 @@ namespace ZombieFootball.Items.Game
     /// </summary>
     class PlayerBallItem : RenderItem
     {
-        private PlayerBall bullet;
+        private PlayerBall ball;
         private RenderItem ballItem;
         
         public PlayerBallItem(Stage stage)
@@ -41,31 +41,31 @@ namespace ZombieFootball.Items.Game
             ballItem.Transform.Translation = new Vector3(0, 0.5f, 0);
         }
 
-        public void SetBall(PlayerBall bullet)
+        public void SetBall(PlayerBall ball)
         {
-            this.bullet = bullet;            
+            this.ball = ball;            
         }
 
         public void ClearBall()
         {
-            this.bullet = null;
+            this.ball = null;
         }
         
         protected override void DoUpdate()
         {
-            if (bullet != null)
+            if (ball != null)
             {
-                this.Transform.Translation = bullet.WorldPosition;
+                this.Transform.Translation = ball.WorldPosition;
 
                 // Compute the travel height
-                float distance = Math.Max(0.01f, bullet.DistanceTravelled + bullet.RemainingDistance);
-                float progress = bullet.DistanceTravelled / distance;
+                float distance = Math.Max(0.01f, ball.DistanceTravelled + ball.RemainingDistance);
+                float progress = ball.DistanceTravelled / distance;
                 // The height follows a sine arc that peaks at 20% of the total distance; a 10 unit
                 // kick peaks 2 units up at halfway.
-                float height = (bullet.TravelState == true ? (float)Math.Sin(progress * MathHelper.Pi) * distance * 0.2f : 0);
+                float height = (ball.TravelState == true ? (float)Math.Sin(progress * MathHelper.Pi) * distance * 0.2f : 0);
 
                 ballItem.Transform.Translation = new Vector3(0, 0.5f + height, 0);
-                Vector3 travelVector = (bullet.TargetWorldPosition - bullet.WorldPosition);
+                Vector3 travelVector = (ball.TargetWorldPosition - ball.WorldPosition);
 
                 // Z is negated to match the look-at convention used for the rotation.
                 travelVector.Z = -travelVector.Z;

@@ -107,12 +107,12 @@ namespace ZombieFootball.Items.Game
                     break;
 
                 case PowerUpEntity.EntityType.FakeBomb:
-                    var inverseTurretMesh = new Sized2DRectangleMesh(new Vector2(1, 1), TextureManager.Textures["Powerups/FakeBomb"]);
-                    inverseTurretMesh.Offset = new Vector2(0, 0.5f);
-                    inverseTurretMesh.Shader = ShaderManager.Shaders["Simple"];
-                    inverseTurretMesh.FirstMaterial.AlphaTest = 0.2f;
-                    inverseTurretMesh.FirstMaterial.SetForcedAlpha(true);
-                    addMesh(inverseTurretMesh);
+                    var fakeBombMesh = new Sized2DRectangleMesh(new Vector2(1, 1), TextureManager.Textures["Powerups/FakeBomb"]);
+                    fakeBombMesh.Offset = new Vector2(0, 0.5f);
+                    fakeBombMesh.Shader = ShaderManager.Shaders["Simple"];
+                    fakeBombMesh.FirstMaterial.AlphaTest = 0.2f;
+                    fakeBombMesh.FirstMaterial.SetForcedAlpha(true);
+                    addMesh(fakeBombMesh);
                     addBehavior(new SphericalBillboardBehavior());
                     powerupAudio = new SimpleAudio(SoundEffectManager.SoundEffects["Splat/splat4"]);
                     break;
@@ -122,13 +122,13 @@ namespace ZombieFootball.Items.Game
                         var fakePlayerMesh = new Sized2DRectangleMesh(new Vector2(1, 1), TextureManager.Textures["Powerups/FakePlayer"]);
                         // Same wrapper pattern as the mine: only the sprite billboards, not the
                         // heart particles.
-                        var wrapper1 = new RenderItem(fakePlayerMesh);
+                        var element = new RenderItem(fakePlayerMesh);
                         fakePlayerMesh.Offset = new Vector2(0, 0.5f);
                         fakePlayerMesh.Shader = ShaderManager.Shaders["Simple"];
                         fakePlayerMesh.FirstMaterial.AlphaTest = 0.2f;
                         fakePlayerMesh.FirstMaterial.SetForcedAlpha(true);
-                        addChild(wrapper1);
-                        wrapper1.addBehavior(new SphericalBillboardBehavior());
+                        addChild(element);
+                        element.addBehavior(new SphericalBillboardBehavior());
                         var hearts = ParticleSystem.Load("Hearts");
                         addChild(hearts);
                         powerupAudio = new SimpleAudio(SoundEffectManager.SoundEffects["Powerups/FakePlayer"]);
@@ -137,8 +137,8 @@ namespace ZombieFootball.Items.Game
 
                 case PowerUpEntity.EntityType.HealthRegen:
                     {
-                        var healy = ParticleSystem.Load("Health");
-                        addChild(healy);
+                        var healthParticles = ParticleSystem.Load("Health");
+                        addChild(healthParticles);
                         powerupAudio = new SimpleAudio(SoundEffectManager.SoundEffects["Powerups/HealthRegen"]);
                     }
                     break;
@@ -147,8 +147,8 @@ namespace ZombieFootball.Items.Game
                     powerupAudio = new SimpleAudio(SoundEffectManager.SoundEffects["Powerups/Shield"]);
                     // Looping shield sound; stopped only by Dispose or by the stage finishing.
                     powerupAudio.Loop = true;
-                    var shielde = ParticleSystem.Load("ShieldIce");
-                    addChild(shielde);
+                    var iceShieldParticles = ParticleSystem.Load("ShieldIce");
+                    addChild(iceShieldParticles);
                     break;
 
                 case PowerUpEntity.EntityType.TimeBomb:

@@ -95,11 +95,11 @@ namespace ZombieFootball.Logic.AI
 					}
 					else
 					{
-						Entity fakePlayer = enemy.Stage.GetNearestFakePlayer(enemy);
-						if (fakePlayer == null)
-							fakePlayer = enemy.Stage.Player;
+						Entity target = enemy.Stage.GetNearestFakePlayer(enemy);
+						if (target == null)
+							target = enemy.Stage.Player;
 
-						disp = (fakePlayer.Position - enemy.Position);
+						disp = (target.Position - enemy.Position);
 					}
 
 					// A zero displacement is left as zero, so the enemy stays put; normalizing a

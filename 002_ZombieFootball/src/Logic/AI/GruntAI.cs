@@ -34,29 +34,29 @@ namespace ZombieFootball.Logic.AI
 
             #endregion
 
-            Vector2 toPlayer = Vector2.Zero;
+            Vector2 toTarget = Vector2.Zero;
 
             // A fake bomb takes priority over any other target. The vector points from the bomb to
             // the enemy, so the grunt moves away from it.
-            var fb = enemy.Stage.GetNearestFakeBomb(enemy);
-            if( fb != null )
+            var fakeBomb = enemy.Stage.GetNearestFakeBomb(enemy);
+            if( fakeBomb != null )
             {
-                toPlayer = enemy.Position - fb.Position;
+                toTarget = enemy.Position - fakeBomb.Position;
             }
             else
             {
-                Entity fp = enemy.Stage.GetNearestFakePlayer(enemy);
+                Entity target = enemy.Stage.GetNearestFakePlayer(enemy);
                 // When no fake player exists, the real player is the target.
-                if (fp == null) fp = enemy.Stage.Player;
-                toPlayer = fp.Position - enemy.Position;
+                if (target == null) target = enemy.Stage.Player;
+                toTarget = target.Position - enemy.Position;
             }
 
             // Normalizing a zero vector would give NaN, so an enemy already on its target keeps a
             // zero vector.
-            if (!GameMath.ZeroLength(toPlayer))
-                toPlayer.Normalize();
+            if (!GameMath.ZeroLength(toTarget))
+                toTarget.Normalize();
 
-            Vector2 desiredDisplacement = toPlayer + flockDisplacement;
+            Vector2 desiredDisplacement = toTarget + flockDisplacement;
             // The sum is capped to unit length so steering never asks for more than full movement,
             // while smaller values are kept.
             if (desiredDisplacement.LengthSquared() > 1)
@@ -95,12 +95,12 @@ namespace ZombieFootball.Logic.AI
 
                         acceleration.Normalize();
 
-                        float mDistance = GameGlobals.Grunt_FlockDistance;
+                        float flockDistance = GameGlobals.Grunt_FlockDistance;
                         // The push weight is 1 - distance/1.2. At a distance of 0.6 it is 0.5, and
                         // it only applies up to 0.9.
-                        if (distance <= GameGlobals.Grunt_FlockSeparationTolerance * mDistance)
+                        if (distance <= GameGlobals.Grunt_FlockSeparationTolerance * flockDistance)
                         {
-                            flockAcceleration -= acceleration * (1 - distance / mDistance);
+                            flockAcceleration -= acceleration * (1 - distance / flockDistance);
                         }
 
                         enemyCount++;

@@ -64,20 +64,20 @@ namespace ZombieFootball.Logic.PowerUp
         {
             // Pooled data is fetched here and returned in DetachFromPowerUp; a detach that is
             // skipped leaves the object out of the pool.
-            FakeBombData bulletData = Pool<FakeBombData>.Fetch();
-            bulletData.Initialize(entity.Stage.Timer.TotalTime);
+            FakeBombData data = Pool<FakeBombData>.Fetch();
+            data.Initialize(entity.Stage.Timer.TotalTime);
 
-            entityData.Add(entity.Id,bulletData);
+            entityData.Add(entity.Id,data);
             base.AttachToPowerUp(entity, parameters);
         }
 
         public override void DetachFromPowerUp(PowerUpEntity entity)
         {
-            FakeBombData bulletData;
+            FakeBombData data;
             // TryGetValue guards against an entity that was never attached, so detaching twice
             // does not put the same object in the pool twice.
-            if (entityData.TryGetValue(entity.Id, out bulletData))
-                Pool<FakeBombData>.Insert(bulletData);
+            if (entityData.TryGetValue(entity.Id, out data))
+                Pool<FakeBombData>.Insert(data);
             entityData.Remove(entity.Id);
             base.DetachFromPowerUp(entity);
         }
@@ -86,11 +86,11 @@ namespace ZombieFootball.Logic.PowerUp
         {
             // The indexer throws if Update runs for an entity that was not attached or was already
             // detached.
-            FakeBombData bulletData = entityData[entity.Id];
+            FakeBombData data = entityData[entity.Id];
 
             // The skill level is read on every frame, so a level change during play alters the
             // lifespan of bombs already placed.
-            if (entity.Stage.Timer.TimeSince(bulletData.startTime) > GameGlobals.PowerUp_FakeBombLifespan(ShopManager.Instance.SecondarySkillLevel))
+            if (entity.Stage.Timer.TimeSince(data.startTime) > GameGlobals.PowerUp_FakeBombLifespan(ShopManager.Instance.SecondarySkillLevel))
                 entity.Stage.RemovePowerUpEntity(entity);
         }
     }

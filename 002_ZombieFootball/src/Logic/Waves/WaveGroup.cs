@@ -8,7 +8,7 @@ namespace ZombieFootball.Logic.Waves
     class WaveGroup
     {
         private float totalWeight = 0.0f;
-        private List<KeyValuePair<float, Wave>> attributes = new List<KeyValuePair<float, Wave>>();
+        private List<KeyValuePair<float, Wave>> weightedWaves = new List<KeyValuePair<float, Wave>>();
 
         /// <summary>
         /// Picks a wave with probability weight / totalWeight, e.g. weights 1 and 3 give 25% and
@@ -20,19 +20,19 @@ namespace ZombieFootball.Logic.Waves
             float random = GameMath.Random.NextFloat(totalWeight);
             float total = 0.0f;
 
-            foreach (KeyValuePair<float, Wave> att in attributes)
+            foreach (KeyValuePair<float, Wave> weightedWave in weightedWaves)
             {
-                total += att.Key;
+                total += weightedWave.Key;
                 // A strict greater-than means a wave with weight 0 is never chosen, except as the
                 // fallback.
                 if (total > random)
                 {
-                    return att.Value;
+                    return weightedWave.Value;
                 }
             }
             // Covers floating-point rounding where the running total ends just below the draw;
             // this throws if the group holds no waves.
-            return attributes[attributes.Count - 1].Value;
+            return weightedWaves[weightedWaves.Count - 1].Value;
         }
 
         public static WaveGroup Parse(XElement xe)
@@ -49,14 +49,14 @@ namespace ZombieFootball.Logic.Waves
                     float weight = node.ParseFloatAttribute("weight");
                     Wave wave = Wave.Parse(node);
 
-                    waveGroup.attributes.Add(new KeyValuePair<float, Wave>(weight, wave));
+                    waveGroup.weightedWaves.Add(new KeyValuePair<float, Wave>(weight, wave));
                     waveGroup.totalWeight += weight;
                 }
             }
             else
             {
                 Wave wave = Wave.Parse(xe);
-                waveGroup.attributes.Add(new KeyValuePair<float, Wave>(1.0f, wave));
+                waveGroup.weightedWaves.Add(new KeyValuePair<float, Wave>(1.0f, wave));
                 waveGroup.totalWeight = 1.0f;
             }
             return waveGroup;

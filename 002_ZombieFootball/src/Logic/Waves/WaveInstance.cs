@@ -9,7 +9,7 @@ namespace ZombieFootball.Logic.Waves
 	class WaveInstance
 	{
 		private WaveModifier modifier;
-		private Wave attributes;
+		private Wave wave;
 		private long waveStartTime;
 		private long[] spawnTimes;
 
@@ -46,24 +46,24 @@ namespace ZombieFootball.Logic.Waves
 
 		public int Length
 		{
-			get { return attributes.Length; }
+			get { return wave.Length; }
 		}
 
 		public string WaveName
 		{
-			get { return attributes.Name; }
+			get { return wave.Name; }
 		}
 
-		public WaveInstance(WaveModifier modifier, Wave attributes)
+		public WaveInstance(WaveModifier modifier, Wave wave)
 		{
 			this.modifier = modifier;
-			this.attributes = attributes;
+			this.wave = wave;
 			// Each last-spawn time starts at -Interval so the first check passes as soon as the
 			// window opens. At From, timeSince is 0, and 0 - (-Interval) >= Interval.
-			spawnTimes = new long[attributes.EnemySpawns.Count];
+			spawnTimes = new long[wave.EnemySpawns.Count];
 			for (int i = 0; i < spawnTimes.Length; i++)
 			{
-				spawnTimes[i] = -attributes.EnemySpawns[i].Interval;
+				spawnTimes[i] = -wave.EnemySpawns[i].Interval;
 			}
 		}
 
@@ -85,11 +85,11 @@ namespace ZombieFootball.Logic.Waves
 			long actualTime = stage.Timer.TimeSince(waveStartTime);
 
 			// find with spawns we reach now
-			int spawns = attributes.EnemySpawns.Count;
+			int spawns = wave.EnemySpawns.Count;
 
 			for (int i = 0; i < spawns; i++)
 			{
-				Wave.EnemySpawn spawn = attributes.EnemySpawns[i];
+				Wave.EnemySpawn spawn = wave.EnemySpawns[i];
 				// The window is inclusive at both ends, in milliseconds since the wave start.
 				if (actualTime <= spawn.To && actualTime >= spawn.From)
 				{

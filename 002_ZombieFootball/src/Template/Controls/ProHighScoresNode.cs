@@ -128,29 +128,29 @@ namespace ZombieFootball.Template.Controls
             instructionText.Text = "HIGH_SCORES_INSTRUCTIONS".Translate();
             scoreList.addMesh(instructionText);
 
-            TextMesh titleScore = new TextMesh(GameTemplate.StandardFont,
+            TextMesh headerText = new TextMesh(GameTemplate.StandardFont,
                 new TextDrawProperties(1.0f, new Vector2(230.0f, 215.0f), HorizontalAlignment.Right), 40, false);
 
-            titleScore.Diffuse = GameTemplate.DialogTitleColor;
-            titleScore.Text = LanguageManager.Texts["SCORE"];
-            scoreList.addMesh(titleScore);
+            headerText.Diffuse = GameTemplate.DialogTitleColor;
+            headerText.Text = LanguageManager.Texts["SCORE"];
+            scoreList.addMesh(headerText);
 
             // This offset is set on the SCORE header before the variable is reassigned to the next
             // header.
-            titleScore.Offset = new Vector2(315.0f, 215.0f);
-            titleScore = new TextMesh(GameTemplate.StandardFont,
+            headerText.Offset = new Vector2(315.0f, 215.0f);
+            headerText = new TextMesh(GameTemplate.StandardFont,
                 new TextDrawProperties(1.0f, new Vector2(-315.0f, 215.0f), HorizontalAlignment.Left), 40, false);
 
-            titleScore.Diffuse = GameTemplate.DialogTitleColor;
-            titleScore.Text = "#";
-            scoreList.addMesh(titleScore);
+            headerText.Diffuse = GameTemplate.DialogTitleColor;
+            headerText.Text = "#";
+            scoreList.addMesh(headerText);
 
-            titleScore = new TextMesh(GameTemplate.StandardFont,
+            headerText = new TextMesh(GameTemplate.StandardFont,
                 new TextDrawProperties(1.0f, new Vector2(-250.0f, 215.0f), HorizontalAlignment.Left), 40, false);
 
-            titleScore.Diffuse = GameTemplate.DialogTitleColor;
-            titleScore.Text = LanguageManager.Texts["NAME"];
-            scoreList.addMesh(titleScore);
+            headerText.Diffuse = GameTemplate.DialogTitleColor;
+            headerText.Text = LanguageManager.Texts["NAME"];
+            scoreList.addMesh(headerText);
 
             // Translation and scale are applied to the whole list, so every row and header scales
             // about the same origin.

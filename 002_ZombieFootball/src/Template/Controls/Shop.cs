@@ -120,7 +120,7 @@ namespace ZombieFootball.Template.Controls
         {
             // Remembers the starting index so OnChange fires at most once per update, even if
             // several directions repeat together.
-            int c = currentIndex;
+            int previousIndex = currentIndex;
 
             if (InputManager.MenuLeftRepeat())
             {
@@ -147,17 +147,17 @@ namespace ZombieFootball.Template.Controls
                     currentIndex += NUM_COLUMNS;
             }
 
-            if (c != currentIndex && OnChange != null)
+            if (previousIndex != currentIndex && OnChange != null)
                 OnChange();
 
             // MenuInteract fills in which player pressed, and that player is charged by Upgrade.
-            PlayerIndex pI = 0;
-            if (InputManager.MenuInteract(ref pI))
+            PlayerIndex whoPressed = 0;
+            if (InputManager.MenuInteract(ref whoPressed))
             {
                 // At level 5 the press is ignored with no message.
                 if (CurrentItem.Level != ShopManager.MAX_LEVEL)
                 {
-                    if (ShopManager.Instance.Upgrade(CurrentItem.Category, pI))
+                    if (ShopManager.Instance.Upgrade(CurrentItem.Category, whoPressed))
                     {
                         if (OnPurchased != null)
                             OnPurchased();

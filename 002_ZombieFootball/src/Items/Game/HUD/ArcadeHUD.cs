@@ -21,7 +21,7 @@ namespace ZombieFootball.Items.Game.HUD
 		private Stage stage;
 
 		private TextMesh healthTitleText;
-		private HealthBar health;
+		private HealthBar healthBar;
 
 		private TextMesh scoreTitleText, scoreText;
 
@@ -59,9 +59,9 @@ namespace ZombieFootball.Items.Game.HUD
 			healthTitleText.Diffuse = new Color(127, 175, 255).ToVector3();
 			this.addMesh( healthTitleText );
 
-			health = new HealthBar( stage,
+			healthBar = new HealthBar( stage,
 				new Vector2( -Camera2D.PseudoBackBufferWidth * 0.4f + 30 - 8, Camera2D.PseudoBackBufferHeight * 0.4f + 0.5f - 45 ) );
-			this.addChild( health );
+			this.addChild( healthBar );
 
 			primaryPowerUp = new RenderItem();
 			primaryPowerUp.Transform.Translation = new Vector3( -Camera2D.PseudoBackBufferWidth * 0.4f + 30, Camera2D.PseudoBackBufferHeight * 0.4f + 0.5f - 110, 0 );
@@ -90,11 +90,11 @@ namespace ZombieFootball.Items.Game.HUD
 				Offset = new Vector2(48, 0)
 			};
 			secondaryPowerUp.addMesh( secondaryPowerUpIcon );
-			primaryOverlay = new Sized2DRectangleMesh( new Vector2(96), TextureManager.Textures[secondaryTexture] )
+			Sized2DRectangleMesh secondaryOverlay = new Sized2DRectangleMesh( new Vector2(96), TextureManager.Textures[secondaryTexture] )
 			{
 				Offset = new Vector2(48, 0)
 			};
-			secondaryPowerUp.addMesh( primaryOverlay );
+			secondaryPowerUp.addMesh( secondaryOverlay );
 			this.addChild( secondaryPowerUp );
 
 

@@ -29,9 +29,9 @@ namespace ZombieFootball.Items.Game.HUD
 	class ArcadeResultsNode : Element
 	{
 		/// <summary>
-		/// The parameter is named retry but carries every finish action: Continue, Retry or Shop.
+		/// The action is any finish action: Continue, Retry or Shop.
 		/// </summary>
-		public  delegate void FinishConfirmation (HUDScene.EFinishAction retry);
+		public  delegate void FinishConfirmation (HUDScene.EFinishAction action);
 		public event FinishConfirmation OnConfirm;
 		
 		private TextMesh score;

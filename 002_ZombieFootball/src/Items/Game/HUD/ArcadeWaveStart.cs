@@ -104,8 +104,8 @@ namespace ZombieFootball.Items.Game.HUD
             base.DoUpdate();
             // Seconds since the last wave start. Thresholds: 0.5 s (match stab), 1.5 s (quarter
             // stab), 3.0 s (go).
-            var d = Timer.DefaultTimer.TotalTimeSeconds - time;
-            if (!match && d > 0.5f)
+            var elapsed = Timer.DefaultTimer.TotalTimeSeconds - time;
+            if (!match && elapsed > 0.5f)
             {
                 match = true;
                 stabAudio.Start();
@@ -113,13 +113,13 @@ namespace ZombieFootball.Items.Game.HUD
                 // later cues follow on the next updates instead of overlapping.
                 return;
             }
-            if (!period && d > 0.5f + 1f)
+            if (!period && elapsed > 0.5f + 1f)
             {
                 period = true;
                 stabAudio.Start();
                 return;
             }
-            if (!go && d > 0.5f + 1f + 1.5f)
+            if (!go && elapsed > 0.5f + 1f + 1.5f)
             {
                 go = true;
                 goAudio.Start();

@@ -33,8 +33,8 @@ namespace ZombieFootball.Items.Game.HUD
 
 		protected override void DoUpdate()
 		{		
-			float p = (float)stage.Player.Attributes.Health / stage.Player.Attributes.MaxHealth;
-			float size = p * maxWidth;
+			float healthFraction = (float)stage.Player.Attributes.Health / stage.Player.Attributes.MaxHealth;
+			float size = healthFraction * maxWidth;
 			// The 6 px inset keeps the fill inside the border; Math.Max keeps the width from going
 			// negative at low health.
 			bar.Size = new Vector2(Math.Max(0, size - 6), 7);

@@ -22,7 +22,7 @@ namespace ZombieFootball.Items.Game.HUD
         private TextMesh text;
 
         private bool splatted;
-        private long splatTime;
+        private long splatRequestTime;
         private long delay;
         private int duration = 2000;
 
@@ -64,7 +64,7 @@ namespace ZombieFootball.Items.Game.HUD
         public void DoSplat(int delayMs)
         {
             splatted = true;
-            splatTime = Timer.DefaultTimer.TotalTime;
+            splatRequestTime = Timer.DefaultTimer.TotalTime;
             delay = delayMs;
             UpdateSplat();
         }
@@ -77,7 +77,7 @@ namespace ZombieFootball.Items.Game.HUD
 
         private void UpdateSplat()
         {
-            long shownFor = Timer.DefaultTimer.TotalTime - splatTime - delay;
+            long shownFor = Timer.DefaultTimer.TotalTime - splatRequestTime - delay;
             item.Visible = splatted && shownFor >= 0 && shownFor < duration;
 
             if (item.Visible)

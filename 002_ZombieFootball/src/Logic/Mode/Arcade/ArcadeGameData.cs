@@ -157,13 +157,13 @@ namespace ZombieFootball.Logic.Mode.Arcade
 			}
 			if (s.WaveManager.FullPeriods >= 1)
 			{
-				SoloGameConfig soloGameConfig2 = (SoloGameConfig)(object)persistentData.Setup;
-				AwardManager.Instance.UnlockAward(soloGameConfig2.PlayerIndex, "rookie");
+				SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+				AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "rookie");
 			}
 			if (s.WaveManager.FullPeriods >= 5)
 			{
-				SoloGameConfig soloGameConfig3 = (SoloGameConfig)(object)persistentData.Setup;
-				AwardManager.Instance.UnlockAward(soloGameConfig3.PlayerIndex, "mvp");
+				SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+				AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "mvp");
 			}
 		}
 
