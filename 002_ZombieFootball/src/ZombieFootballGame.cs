@@ -142,7 +142,7 @@ namespace ZombieFootball
 
         protected override void PreloadThings()
         {
-            Logic.Mode.Arcade.ShopManager x = ShopManager.Instance;
+            _ = ShopManager.Instance;
             preloadAssetDir("Textures/GUI/");
             preloadAssetDir("Layouts/");
             preloadAssetDir("Textures/");
@@ -173,8 +173,7 @@ namespace ZombieFootball
             var info = new DirectoryInfo(Engine.ContentManager.RootDirectory + "/SpriteAnims/");
             if (info.Exists)
             {
-                var files = info.GetFiles("*.xnb");
-                foreach (var fi in files)
+                foreach (var fi in info.GetFiles("*.xnb"))
                 {
                     string name = fi.Name;
                     // Removes the 4 characters of ".xnb".

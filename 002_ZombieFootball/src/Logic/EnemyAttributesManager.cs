@@ -35,19 +35,12 @@ namespace ZombieFootball.Logic
         {
             // Any failure, including Add throwing on a duplicate Name, is thrown on, so a broken
             // enemy file stops the game at once instead of leaving enemy types missing.
-            try
+            var xml = Quasar.Global.Engine.ContentManager.Load<Quasar.ContentPipeline.XmlSource>("Enemies");
+            var doc = XDocument.Parse(xml.XmlCode);
+            foreach (var el in doc.Root.Elements())
             {
-                var xml = Quasar.Global.Engine.ContentManager.Load<Quasar.ContentPipeline.XmlSource>("Enemies");
-                var doc = XDocument.Parse(xml.XmlCode);
-                foreach (var el in doc.Root.Elements())
-                {
-                    var enemyAttributes = EnemyAttributes.Parse(el);
-                    attributes.Add(enemyAttributes.Name, enemyAttributes);
-                }
-            }
-            catch (Exception)
-            {
-                throw;
+                var enemyAttributes = EnemyAttributes.Parse(el);
+                attributes.Add(enemyAttributes.Name, enemyAttributes);
             }
         }
     }

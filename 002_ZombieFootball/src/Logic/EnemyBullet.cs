@@ -105,8 +105,6 @@ namespace ZombieFootball.Logic
         // Returns true if needs to be removed
         public bool Update()
         {
-            float elapsedSeconds = Stage.Timer.LastIntervalSeconds;
-
             float dist = Vector2.Distance(this.Position, startPosition);
             // Range is measured from the spawn point as a straight-line distance, not as the path
             // travelled.

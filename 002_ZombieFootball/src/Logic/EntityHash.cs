@@ -18,7 +18,7 @@ namespace ZombieFootball.Logic
         /// <summary>
         /// 1 / CellSize. Multiplying avoids a division per lookup.
         /// </summary>
-        private const float CellSizeInv = 0.010416667f;
+        private const float CellSizeInv = 1 / CellSize;
 
         private Dictionary<long, List<Entity>> hash;
 

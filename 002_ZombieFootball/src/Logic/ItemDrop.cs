@@ -77,36 +77,7 @@ namespace ZombieFootball.Logic
 
         public delegate void ItemDropHandler(ItemDrop drop, Player player);
 
-        public event ItemDropHandler OnPickUp
-        {
-            add
-            {
-                ItemDropHandler _oldHandler;
-                ItemDropHandler _newHandler;
-
-                do
-                {
-                    _oldHandler = pickUpHandler;
-                    _newHandler = (ItemDropHandler)Delegate.Combine(_oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange<ItemDropHandler>(
-                    ref pickUpHandler, _newHandler, _oldHandler) != _oldHandler);
-            }
-
-            remove
-            {
-                ItemDropHandler _oldHandler;
-                ItemDropHandler _newHandler;
-
-                do
-                {
-                    _oldHandler = pickUpHandler;
-                    _newHandler = (ItemDropHandler)Delegate.Remove(_oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange<ItemDropHandler>(
-                    ref pickUpHandler, _newHandler, _oldHandler) != _oldHandler);
-            }
-        }
-
-        ItemDropHandler pickUpHandler;
+        public event ItemDropHandler OnPickUp;
 
         /// <summary>
         /// 0.4 is the pickup radius passed to the base entity's physics.
@@ -119,7 +90,7 @@ namespace ZombieFootball.Logic
         protected override void InitPhysics(FarseerPhysics.Dynamics.World world, float radius)
         {
             base.InitPhysics(world, radius);
-            Fixture.OnCollision += new OnCollisionEventHandler(OnCollision);
+            Fixture.OnCollision += OnCollision;
         }
 
         /// <summary>
@@ -132,8 +103,8 @@ namespace ZombieFootball.Logic
             if (player == null)
                 return false;
 
-            if (pickUpHandler != null)
-                pickUpHandler(this, player);
+            if (OnPickUp != null)
+                OnPickUp(this, player);
 
             return true;
         }
@@ -168,7 +139,7 @@ namespace ZombieFootball.Logic
         /// </summary>
         public override void Release()
         {
-            pickUpHandler = null;
+            OnPickUp = null;
             id = 0;
             base.Release();
         }

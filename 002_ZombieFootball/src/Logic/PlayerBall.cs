@@ -52,8 +52,6 @@ namespace ZombieFootball.Logic
         bool released = false;
 
         bool travelState = true;
-        BallHitHandler hitHandler;
-        BallHandler hitPlayerHandler;
         Stage stage;
 
         public PlayerBall(Stage stage)
@@ -71,63 +69,9 @@ namespace ZombieFootball.Logic
         /// Add and remove use a compare-exchange loop so a concurrent subscription is retried
         /// instead of lost.
         /// </summary>
-        public event BallHitHandler OnHit
-        {
-            add
-            {
-                BallHitHandler _oldHandler;
-                BallHitHandler _newHandler;
+        public event BallHitHandler OnHit;
 
-                do
-                {
-                    _oldHandler = hitHandler;
-                    _newHandler = (BallHitHandler)Delegate.Combine(_oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange<BallHitHandler>(
-                    ref hitHandler, _newHandler, _oldHandler) != _oldHandler);
-            }
-
-            remove
-            {
-                BallHitHandler _oldHandler;
-                BallHitHandler _newHandler;
-
-                do
-                {
-                    _oldHandler = hitHandler;
-                    _newHandler = (BallHitHandler)Delegate.Remove(_oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange<BallHitHandler>(
-                    ref hitHandler, _newHandler, _oldHandler) != _oldHandler);
-            }
-        }
-
-        public event BallHandler OnHitPlayer
-        {
-            add
-            {
-                BallHandler _oldHandler;
-                BallHandler _newHandler;
-
-                do
-                {
-                    _oldHandler = hitPlayerHandler;
-                    _newHandler = (BallHandler)Delegate.Combine(_oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange<BallHandler>(
-                    ref hitPlayerHandler, _newHandler, _oldHandler) != _oldHandler);
-            }
-
-            remove
-            {
-                BallHandler _oldHandler;
-                BallHandler _newHandler;
-
-                do
-                {
-                    _oldHandler = hitPlayerHandler;
-                    _newHandler = (BallHandler)Delegate.Remove(_oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange<BallHandler>(
-                    ref hitPlayerHandler, _newHandler, _oldHandler) != _oldHandler);
-            }
-        }
+        public event BallHandler OnHitPlayer;
 
 
         public Stage Stage
@@ -214,8 +158,8 @@ namespace ZombieFootball.Logic
         /// </summary>
         public void Release()
         {
-            hitHandler = null;
-            hitPlayerHandler = null;
+            OnHit = null;
+            OnHitPlayer = null;
             target = null;
             released = true;
         }
@@ -269,8 +213,8 @@ namespace ZombieFootball.Logic
 
                     // The handler gets the target as it stood before arrival, which can be null
                     // for a point throw.
-                    if (hitHandler != null)
-                        hitHandler(this, target);
+                    if (OnHit != null)
+                        OnHit(this, target);
 
                     // Switched after the handler so it still sees the ball in its travel state.
                     travelState = false;
@@ -299,8 +243,8 @@ namespace ZombieFootball.Logic
                     distanceTravelled = 0f;
                     this.position = targetPos;
 
-                    if (hitPlayerHandler != null)
-                        hitPlayerHandler(this);
+                    if (OnHitPlayer != null)
+                        OnHitPlayer(this);
 
                     return true;
                 }

@@ -312,8 +312,7 @@ namespace ZombieFootball.Logic
             // during the loop.
             for(int i=0; i<enemies.Count; i++)
             {
-                Enemy e=enemies[i];
-                e.Update();
+                enemies[i].Update();
             }
 
             // Balls and bullets use foreach, so their Update must not add to or remove from their
@@ -338,8 +337,7 @@ namespace ZombieFootball.Logic
             // other Perform methods append to powerUpEntities.
             for (int i = 0; i < powerUpEntities.Count; i++)
 			{
-                PowerUpEntity p = powerUpEntities[i];
-			    p.Update();		 
+                powerUpEntities[i].Update();
             }
 
             // The wave manager advances only while Playing, so no wave logic runs during either

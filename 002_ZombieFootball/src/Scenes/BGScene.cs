@@ -56,8 +56,7 @@ namespace ZombieFootball.Scenes {
             this.playerRectangle.Transform.Translation = new Vector3(-Camera2D.PseudoBackBufferWidth * 0.2f, 0.0f, 0.0f);
             this.Add(this.playerRectangle);
 
-            ParticleSystem system = ParticleSystem.Load("Star");
-            this.Add(system);
+            this.Add(ParticleSystem.Load("Star"));
         }
 
         public override void Update() {

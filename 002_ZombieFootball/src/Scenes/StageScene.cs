@@ -118,8 +118,7 @@ namespace ZombieFootball.Scenes
             stage.OnAddMoney += OnAddMoney;
             stage.OnAddHealth += OnAddHealth;
 
-            var backgroundScene = BackgroundManager.LoadBackground(BackgroundManager.RandomBG);
-            Add(backgroundScene);
+            Add(BackgroundManager.LoadBackground(BackgroundManager.RandomBG));
 
             gameCamera = new GameCamera(stage);
             Add(gameCamera);
@@ -141,8 +140,7 @@ namespace ZombieFootball.Scenes
             powerUps = new Element();
             Add(powerUps);
 
-            PlayerItem p = new PlayerItem(stage);
-            Add(p);
+            Add(new PlayerItem(stage));
             
             Light globalAmbient = new Light();
             globalAmbient.Ambient = new Vector3(1,1,1);
@@ -516,8 +514,7 @@ namespace ZombieFootball.Scenes
         {
             if (bullet.Attack.HasShotParticleSystem)
             {
-                var ps = this.GetShotParticle(bullet.Attack.ShotParticleSystem);
-                ps.Burst(bullet.WorldPosition);
+                this.GetShotParticle(bullet.Attack.ShotParticleSystem).Burst(bullet.WorldPosition);
             }
 
             if (bullet.Attack.HasSound)
@@ -536,8 +533,7 @@ namespace ZombieFootball.Scenes
         {
             if (attack.HasShotParticleSystem)
             {
-                var ps = this.GetShotParticle(attack.ShotParticleSystem);
-                ps.Burst(enemy.WorldPosition);
+                this.GetShotParticle(attack.ShotParticleSystem).Burst(enemy.WorldPosition);
             }
 
             if (attack.HasSound)

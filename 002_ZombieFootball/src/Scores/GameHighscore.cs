@@ -34,8 +34,7 @@ namespace ZombieFootball.Scores
 			{
 				// Decoding succeeds only when the base decode succeeds and at least two fields are
 				// present.
-				int i = 2;
-				if (data.Length >= i)
+				if (data.Length >= 2)
 				{
 					return true;
 				}

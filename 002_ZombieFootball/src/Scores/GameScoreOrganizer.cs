@@ -19,8 +19,7 @@ namespace ZombieFootball.Scores
 		/// <returns>A string message saying that the specified gamer has achieved the specified score.</returns>
 		public string NotifyMessage(GameHighscore highScore, uint worldPosition, bool isLocal)
 		{
-			GameHighscore gh = highScore as GameHighscore;
-			if (gh == null)
+			if (highScore == null)
 				return "";
 
 			return "";

@@ -62,12 +62,12 @@ namespace ZombieFootball.Sections
 
         void Back()
         {
-            ((BaseGame)Engine.Game).GoToMainMenu();
+            Engine.Game.GoToMainMenu();
         }
 
         private void SettingsButtonClick(Button button, PlayerIndex whoPressed)
         {
-            ((BaseGame)Engine.Game).NextGameSectionId = (int)StageSectionId.SettingsSection;
+            Engine.Game.NextGameSectionId = (int)StageSectionId.SettingsSection;
         }
 
         /// <summary>
@@ -76,17 +76,17 @@ namespace ZombieFootball.Sections
         /// </summary>
         public void AwardsButtonClick(Button button, PlayerIndex whoPressed)
         {
-            ((BaseGame)Engine.Game).NextGameSection = new AwardsListSection(whoPressed, (int)StageSectionId.ExtrasSection, ExtendedGameTemplate.Template);
+            Engine.Game.NextGameSection = new AwardsListSection(whoPressed, (int)StageSectionId.ExtrasSection, ExtendedGameTemplate.Template);
         }
 
         public void HighScoresButtonClick(Button button, PlayerIndex whoPressed)
         {
-            ((BaseGame)Engine.Game).NextGameSectionId = (int)StageSectionId.HighScoresSection;
+            Engine.Game.NextGameSectionId = (int)StageSectionId.HighScoresSection;
         }
 
         public void CreditsButtonClick(Button button, PlayerIndex whoPressed)
         {
-            ((BaseGame)Engine.Game).NextGameSectionId = (int)StageSectionId.CreditsSection;
+            Engine.Game.NextGameSectionId = (int)StageSectionId.CreditsSection;
         }
 
         public override void MainLoop()

@@ -32,7 +32,7 @@ namespace ZombieFootball.Sections
 		const string AntialiasSelector = MainGroup + "/Antialias";
 		const string FullscreenSelector = MainGroup + "/Fullscreen";
 
-		public GraphicsSettingsSection() : base((int)ExtendedGameState.Graphics, "Graphics")
+		public GraphicsSettingsSection() : base(ExtendedGameState.Graphics, "Graphics")
 		{
 			// fill resolutions
 			FillResolutions();
@@ -227,13 +227,13 @@ namespace ZombieFootball.Sections
 			}
 			else
 			{
-				BaseGame.Instance.NextGameSectionId = (int) MenuSectionIds.Main;
+				BaseGame.Instance.NextGameSectionId = MenuSectionIds.Main;
 			}
 		}
 
 		private void OnGraphicsMessage(DialogResult result, PlayerIndex whoPressed)
 		{
-			BaseGame.Instance.NextGameSectionId = (int)MenuSectionIds.Main;
+			BaseGame.Instance.NextGameSectionId = MenuSectionIds.Main;
 		}
 
 		public override void MainLoop()

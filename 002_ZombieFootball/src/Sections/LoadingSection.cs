@@ -51,12 +51,12 @@ namespace ZombieFootball.Sections
             // use.
             accepted = true;
             Jukebox.Instance.Start();
-            ((BaseGame)Engine.Game).NextGameSection = (GameSection)loader.LoadedSection;
+            Engine.Game.NextGameSection = (GameSection)loader.LoadedSection;
         }
 
         private void OnLoadError()
         {
-            ((BaseGame)Engine.Game).GoToMainMenu();
+            Engine.Game.GoToMainMenu();
         }
 
         private void OnFinishLoad()

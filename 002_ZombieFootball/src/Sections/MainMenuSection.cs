@@ -109,28 +109,27 @@ namespace ZombieFootball.Sections
         void ExtrasButtonClick(Button button, Microsoft.Xna.Framework.PlayerIndex whoPressed)
         {
             InputManager.SetIndex(whoPressed);
-            ((BaseGame)Engine.Game).NextGameSectionId = MenuSectionIds.Extras;
+            Engine.Game.NextGameSectionId = MenuSectionIds.Extras;
         }
 
         void OnExitDialog(DialogResult result, Microsoft.Xna.Framework.PlayerIndex whoPressed)
         {
             if (result == DialogResult.Yes)
             {
-                ((BaseGame)Engine.Game).FinishGame();
+                Engine.Game.FinishGame();
             }
         }
 
         void PlayButtonClick(Button button, Microsoft.Xna.Framework.PlayerIndex whoPressed)
         {
-            GameSetup setup = new SoloGameConfig(whoPressed);
-            GameManager.SetSetup(setup);
+            GameManager.SetSetup(new SoloGameConfig(whoPressed));
 
             InputManager.SetIndex(whoPressed);
 
             // The setup must be set before the game starts, which is why SetSetup comes first.
             GameManager.StartGame();
 
-            ((BaseGame)Engine.Game).NextGameSectionId = MenuSectionIds.Loading;
+            Engine.Game.NextGameSectionId = MenuSectionIds.Loading;
 
         }
 
@@ -139,7 +138,7 @@ namespace ZombieFootball.Sections
             InputManager.SetIndex(whoPressed);
             AwardManager.Instance.UnlockAward(whoPressed, "window_shopping");
 
-            ((BaseGame)Engine.Game).NextGameSectionId = MenuSectionIds.Shop;
+            Engine.Game.NextGameSectionId = MenuSectionIds.Shop;
         }
 
         void CheckPurchaseButton()

@@ -49,10 +49,10 @@ namespace ZombieFootball.Sections
             // Cancel is handled at three levels (layout, group and each selector) and all of them
             // call GoBack. The settings are saved whichever control has focus when the player
             // backs out.
-            this.Layout.OnCancel += new Func<Quasar.GUI.Layout, Microsoft.Xna.Framework.PlayerIndex, bool>(OnCancel);
-            (this.Layout.GetControl(GraphicsButton) as Button).OnInteraction += new Action<Button, PlayerIndex>(graphicsButton_OnInteraction);
+            this.Layout.OnCancel += OnCancel;
+            (this.Layout.GetControl(GraphicsButton) as Button).OnInteraction += graphicsButton_OnInteraction;
 
-            this.RegisterGroupCancelEvent(MainGroup, new Func<Quasar.GUI.Controls.Group, Microsoft.Xna.Framework.PlayerIndex, bool>(OnCancel));
+            this.RegisterGroupCancelEvent(MainGroup, OnCancel);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace ZombieFootball.Sections
         {
             this.Apply();
 
-            (Engine.Game as BaseGame).NextGameSection = new GraphicsSettingsSection();
+            Engine.Game.NextGameSection = new GraphicsSettingsSection();
         }
 
         private void FillVibration()
@@ -189,7 +189,7 @@ namespace ZombieFootball.Sections
             // Applies and saves first, then requests section 13 as the next section.
             this.Apply();
 
-            (Engine.Game as BaseGame).NextGameSectionId = MenuSectionIds.Extras;
+            Engine.Game.NextGameSectionId = MenuSectionIds.Extras;
         }
     }
 }

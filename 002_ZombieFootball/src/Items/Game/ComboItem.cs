@@ -94,10 +94,10 @@ namespace ZombieFootball.Items.Game
                     // 0.6 higher.
                     text.Offset = new Vector2(0, 1.2f * delta * 0.001f);
 
-                    float percent = (float)(delta) / ComboItem.ComboEntry.Duration;
+                    float percent = (float)(delta) / Duration;
                     // Fully opaque for the first half, then fades linearly. At percent 0.75 alpha
                     // is 0.5, and at 1.0 it is 0.
-                    float alpha = 1 - Math.Max(0, ((float)(percent) - 0.5f) * 2);
+                    float alpha = 1 - Math.Max(0, (percent - 0.5f) * 2);
                     text.Alpha = alpha;
 
                     //scale up and then down fast.

@@ -75,7 +75,7 @@ namespace ZombieFootball.Items.Game
                 ballItem.Transform.Rotation = 
                     Quaternion.CreateFromRotationMatrix(Matrix.CreateLookAt(Vector3.Zero, travelVector, Vector3.UnitY)) *
                     Quaternion.CreateFromAxisAngle(Vector3.UnitX, progress - 0.5f) *
-                    Quaternion.CreateFromAxisAngle(Vector3.UnitZ, (float)Timer.DefaultTimer.TotalTimeSeconds * 20);
+                    Quaternion.CreateFromAxisAngle(Vector3.UnitZ, Timer.DefaultTimer.TotalTimeSeconds * 20);
             }
             
             base.DoUpdate();

@@ -165,8 +165,7 @@ namespace ZombieFootball.Logic.Waves
             // Only direct "Spawn" children are read, in document order.
             foreach (XElement node in xe.Elements("Spawn"))
             {
-                EnemySpawn spawn = EnemySpawn.Parse(node);
-                wave.enemySpawns.Add(spawn);
+                wave.enemySpawns.Add(EnemySpawn.Parse(node));
             }
             return wave;
         }

@@ -39,18 +39,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 
 		private long dashActivationTime;
 
-		private event WaveHandler EOnWaveEnd;
-		public event WaveHandler OnWaveEnd
-		{
-			add
-			{
-				EOnWaveEnd = (WaveHandler)System.Delegate.Combine(EOnWaveEnd, value);
-			}
-			remove
-			{
-				EOnWaveEnd = (WaveHandler)System.Delegate.Remove(EOnWaveEnd, value);
-			}
-		}
+		public event WaveHandler OnWaveEnd;
 
 		public ArcadeGameData(ArcadePersistentGameData persistentData)
 			: base(persistentData, StageLoader.Instance)
@@ -92,7 +81,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 
 		public override void PrepareNextStage()
 		{
-			StageLoader.PlayerIndex = ((GameSetup)persistentData.Setup).PlayerIndices[0];
+			StageLoader.PlayerIndex = persistentData.Setup.PlayerIndices[0];
 		}
 
 		protected override IStage DoLoadStage()
@@ -114,14 +103,14 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		{
 			if (comboCount > 0)
 			{
-				SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+				SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 				AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "perfect_accuracy", 1u);
 			}
 		}
 
 		private void OnUsePrimarySkill(Player player, PrimaryPowerUpType type)
 		{
-			SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+			SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 			AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "gifted", 1u);
 			lastWaveUsedPower = Stage.WaveManager.CurrentWave;
 		}
@@ -129,7 +118,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		private void OnUseSecondarySkill(Player player, SecondaryPowerUpType type)
 		{
 			lastWaveUsedPower = Stage.WaveManager.CurrentWave;
-			SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+			SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 			AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "gifted", 1u);
 		}
 
@@ -152,24 +141,24 @@ namespace ZombieFootball.Logic.Mode.Arcade
 			// it unlocks once FullPeriods reaches 4.
 			if (s.WaveManager.FullPeriods - (lastWaveUsedPower + s.WaveManager.WavesPerPeriod - 1) / s.WaveManager.WavesPerPeriod >= 2)
 			{
-				SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+				SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 				AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "natural");
 			}
 			if (s.WaveManager.FullPeriods >= 1)
 			{
-				SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+				SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 				AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "rookie");
 			}
 			if (s.WaveManager.FullPeriods >= 5)
 			{
-				SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+				SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 				AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "mvp");
 			}
 		}
 
 		private void OnAddScore(Stage s, ItemDrop itemDrop, int amount)
 		{
-			SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+			SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 			AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "score_frenzy", (uint)amount);
 			scores.AddScore(amount);
 		}
@@ -181,7 +170,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 
 		private void OnPlayerDeath(Stage stage, Player player)
 		{
-			SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+			SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 			if (player.ChargedAttackState == Player.ChargeState.Charging)
 			{
 				AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "power_greed");
@@ -193,7 +182,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		private void OnEnemyDeath(Stage stage, Enemy enemy)
 		{
 			enemiesKilled++;
-			SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+			SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 			AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "score_frenzy", (uint)enemy.Score);
 			scores.AddScore(enemy.Score);
 			AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "call_them_infected", 1u);
@@ -211,14 +200,14 @@ namespace ZombieFootball.Logic.Mode.Arcade
 			int waveEndScore = GameGlobals.WaveEndScore;
 			float scoreFactor = Stage.WaveInstance.ScoreFactor;
 			// Truncates after scaling. Example: (9000 + 10000) * 1.5 = 28500.
-			int totalScore = (int)((float)(timeScore + waveEndScore) * scoreFactor);
-			SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+			int totalScore = (int)((timeScore + waveEndScore) * scoreFactor);
+			SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 			AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "score_frenzy", (uint)totalScore);
 			scores.AddScore(totalScore);
 			// Subscribers see the same breakdown that was just added to the score.
-			if (this.EOnWaveEnd != null)
+			if (OnWaveEnd != null)
 			{
-				this.EOnWaveEnd(wave, time, timeScore, waveEndScore, scoreFactor, totalScore);
+				OnWaveEnd(wave, time, timeScore, waveEndScore, scoreFactor, totalScore);
 			}
 			if (stage.Player.LastDamage == lastPlayerDamage)
 			{
@@ -255,7 +244,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 					break;
 				case StageState.Playing:
 					{
-						SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+						SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 						// Accumulates play time each frame only while Playing.
 						AwardManager.Instance.IncAwardProgress(soloGameConfig.PlayerIndex, "seasoned_player", (uint)Stage.Timer.LastInterval);
 						break;
@@ -265,13 +254,13 @@ namespace ZombieFootball.Logic.Mode.Arcade
 
 		public override void FinishStage()
 		{
-			base.Stage.FinishStage();
+			Stage.FinishStage();
 			// Scores and shop saving only run for the ArcadeSolo game mode.
 			if (((BaseGameSetup<GameMode>)persistentData.Setup).GameMode == GameMode.ArcadeSolo)
 			{
 				if (scores.Score > 0)
 				{
-					SoloGameConfig soloGameConfig = (SoloGameConfig)(object)persistentData.Setup;
+					SoloGameConfig soloGameConfig = (SoloGameConfig)persistentData.Setup;
 					// Waves are stored 1-based.
 					GameScoreManager.Instance.SetNewScore(soloGameConfig.PlayerIndex, Stage.WaveManager.CurrentWave + 1, scores.Score);
 					uint playerPosition = 0u;
@@ -280,7 +269,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 						int count = GameScoreManager.Instance.AggregateHighscores(ScorePeriod.Global).Count;
 						// Elite needs more than 20 global entries and a rank within the top 5
 						// percent. Example: 400 entries, position 20 gives 2000/400 = 5.
-						if (count > 20 && (long)(playerPosition * 100) / count <= 5)
+						if (count > 20 && playerPosition * 100 / count <= 5)
 						{
 							AwardManager.Instance.UnlockAward(soloGameConfig.PlayerIndex, "elite");
 						}

@@ -245,8 +245,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 			{
 				return -1;
 			}
-			ShopCategory shopCategory = category;
-			switch (shopCategory)
+			switch (category)
 			{
 				case ShopCategory.Charge:
 					return GameGlobals.ShopUpgradeChargeLevelPrice(level);
