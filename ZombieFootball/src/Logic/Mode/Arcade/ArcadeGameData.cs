@@ -25,7 +25,7 @@ namespace ZombieFootball.Logic.Mode.Arcade
 		private int enemiesKilled;
 
 		/// <summary>
-		/// -1 means no power used yet; with the ceiling division at line 146 this yields period 0.
+		/// -1 means no power used yet; with the ceiling division in OnWaveStart this yields period 0.
 		/// </summary>
 		private int lastWaveUsedPower = -1;
 
